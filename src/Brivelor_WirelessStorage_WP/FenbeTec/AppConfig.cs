@@ -1,0 +1,6 @@
+namespace FenbeTec {
+    public class AppConfig {
+        public AppConfig() {
+        }
+    }
+}

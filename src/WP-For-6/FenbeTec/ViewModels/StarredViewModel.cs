@@ -1,0 +1,180 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Xml.Linq;
+using System;
+using FenbeTec.Model;
+using System.Collections;
+
+namespace FenbeTec
+{
+	public class StarredViewModel : INotifyPropertyChanged
+	{
+		public bool IsDataLoaded
+		{
+			get;
+			private set;
+		}
+		private StarredItem _SpaceListItem;
+        private CommonFactory _comm = new CommonFactory();
+        	public StarredViewModel()
+        	{
+            		this.Items = new ObservableCollection<StarredItem>();
+        	}
+	        public ObservableCollection<StarredItem> Items
+        	{
+	            get;
+	            private set;
+        	}
+
+	        public IEnumerable LoadDataFile(IEnumerable sycndata)
+        	{
+            		foreach (XElement foo in sycndata)
+            		{
+                		string gmarks = "";
+                		string gmarkType = "";
+                		CommonFactory comm = new CommonFactory();
+
+				if (foo.Element("marks") != null)
+				{
+					gmarks = foo.Element("marks").Value;
+					gmarkType = "/FenbeTec;component/Images/icon_star_on.png";
+				}
+				else
+				{
+					gmarks = "0";
+					gmarkType = "/FenbeTec;component/Images/icon_star_off.png";
+				}
+                		List<string> t = comm.chkSnycType(foo.Element("rawentryname").Value);
+                		string gtime = foo.Element("time").Value;
+                		gtime = gtime.Substring(0, 4) + "/" + gtime.Substring(4, 2) + "/" + gtime.Substring(6, 2) + " " + gtime.Substring(8, 2) + ":" + gtime.Substring(10, 2) + ":" + gtime.Substring(12, 2);
+                		DateTime dt = Convert.ToDateTime(gtime);
+               	 		Double gsize = Convert.ToDouble(foo.Element("size").Value) / 1024;
+                		this.Items.Add(new StarredItem
+                		{
+                    			FileID = foo.Element("id").Value,
+                    			CreateDate = dt.ToString("yyyy/MM/dd HH:mm:ss"),
+                    			Size = comm.ConvertSize(Convert.ToDecimal(foo.Element("size").Value)),
+                    			FileName = foo.Element("rawentryname").Value,
+                    			TypeStr = t[0],
+                    			TypeUrl = t[1],
+                    			MarkUrl = gmarkType,
+                    			MarkID = gmarks,
+                    			IsFolder = false
+                		});
+            		}
+            		this.IsDataLoaded = true;
+            		return this.Items;
+        	}
+
+        	public IEnumerable LoadDataFolder(IEnumerable sycndata)
+        	{
+            		this.Items.Clear();
+            		foreach (XElement foo in sycndata)
+            		{
+                		string gmarks = "";
+                		string gmarkType = "";
+                		CommonFactory comm = new CommonFactory();
+
+				if (foo.Element("marks") != null)
+				{
+					gmarks = foo.Element("marks").Value;
+					gmarkType = "/FenbeTec;component/Images/icon_star_on.png";
+				}
+				else
+				{
+					gmarks = "0";
+					gmarkType = "/FenbeTec;component/Images/icon_star_off.png";
+				}
+                		List<string> t = comm.chkSnycType(foo.Element("rawentryname").Value);
+                		string gtime = foo.Element("time").Value;
+                		gtime = gtime.Substring(0, 4) + "/" + gtime.Substring(4, 2) + "/" + gtime.Substring(6, 2) + " " + gtime.Substring(8, 2) + ":" + gtime.Substring(10, 2) + ":" + gtime.Substring(12, 2);
+                		DateTime dt = Convert.ToDateTime(gtime);
+                		string LastDate = _comm.LastChangeTime(dt);
+                		Double gsize = Convert.ToDouble(foo.Element("size").Value) / 1024;
+                		this.Items.Add(new StarredItem
+                		{
+                    			FileID = foo.Element("id").Value,
+                    			CreateDate = dt.ToString("yyyy/MM/dd HH:mm:ss"),
+					GroupDate = LastDate,
+                    			Size = comm.ConvertSize(Convert.ToDecimal(foo.Element("size").Value)),
+                    			FileName = foo.Element("rawentryname").Value,
+                    			TypeStr = "FOLDER",
+					TypeUrl = "/FenbeTec;component/Images/icon_folder.png",
+                    			MarkUrl = gmarkType,
+                    			MarkID = gmarks,
+                    			IsFolder = true
+                		});
+            		}
+            		this.IsDataLoaded = true;
+            		return this.Items;
+        	}
+
+	        public event PropertyChangedEventHandler PropertyChanged;
+        	private void NotifyPropertyChanged(string propertyName)
+        	{
+	            PropertyChangedEventHandler handler = this.PropertyChanged;
+        	    if (handler != null)
+        	    {
+            	        handler(this, new PropertyChangedEventArgs(propertyName));
+       	   	}
+        	}
+
+        	public IEnumerable LoadData(IEnumerable sycndata)
+        	{
+        		this.Items.Clear();
+			foreach (XElement foo in sycndata)
+			{
+				string gname = foo.Element("display").Value;
+				byte[] decbuff = Convert.FromBase64String(gname);
+				// Convert to utf - 8 string
+				string result_string = System.Text.Encoding.UTF8.GetString(decbuff, 0, decbuff.Length);
+				
+				string gmarkType = "";
+				CommonFactory comm = new CommonFactory();
+				if (foo.Element("markid").Value ==  "1")
+				{
+					gmarkType = "/FenbeTec;component/Images/icon_star_on.png";
+				}
+				else
+				{
+					gmarkType = "/FenbeTec;component/Images/icon_star_off.png";
+				}
+				if (foo.Name.LocalName.Equals("folder"))
+				{
+                			this.Items.Add(new StarredItem
+                			{
+                    				FileID = foo.Element("id").Value,
+                    				CreateDate = Convert.ToDateTime(foo.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
+                    				Size = comm.ConvertSize(Convert.ToDecimal(foo.Element("treesize").Value)),
+                    				FileName = System.Text.Encoding.UTF8.GetString(decbuff, 0, decbuff.Length),
+                    				TypeStr = "FOLDER",
+						TypeUrl = "/FenbeTec;component/Images/icon_folder.png",
+                    				MarkUrl = gmarkType,
+                    				MarkID = foo.Element("markid").Value,
+						IsFolder = true
+                			});					
+				}
+				else
+				{
+                			List<string> t = comm.chkSnycType(System.Text.Encoding.UTF8.GetString(decbuff, 0, decbuff.Length));
+               	 			Double gsize = Convert.ToDouble(foo.Element("size").Value) / 1024;
+	                		this.Items.Add(new StarredItem
+	                		{
+	                    			FileID = foo.Element("id").Value,
+	                    			CreateDate = Convert.ToDateTime(foo.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
+	                    			Size = comm.ConvertSize(Convert.ToDecimal(foo.Element("size").Value)),
+	                    			FileName = System.Text.Encoding.UTF8.GetString(decbuff, 0, decbuff.Length),
+	                    			TypeStr = t[0],
+						TypeUrl = t[1],
+	                    			MarkUrl = gmarkType,
+	                    			MarkID = foo.Element("markid").Value,
+                        			IsFolder = false
+	                		});
+                		}
+            		}
+            		this.IsDataLoaded = true;
+                	return this.Items;
+        	}
+    }
+}
