@@ -98,7 +98,7 @@ namespace FenbeTec.Views
             }
             else
             {
-                MessageBox.Show("dialog_login_fail_empty_msg");
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("dialog_login_fail_empty_msg"));
             }
  
         }

@@ -128,6 +128,19 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             GetVisualChildCollection(parent as DependencyObject, visualCollection);
             return visualCollection;
         }
+        private static void GetVisualChildCollection<T>(DependencyObject parent, List<T> visualCollection) where T : UIElement
+        {
+            int count = System.Windows.Media.VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = System.Windows.Media.VisualTreeHelper.GetChild(parent, i);
+                if (child is T)
+                {
+                    visualCollection.Add(child as T);
+                }
+                GetVisualChildCollection(child, visualCollection);
+            }
+        }
         private void MainPage_Loaded(object sender, RoutedEventArgs e)
         {
             if (messagePrompt != null)

@@ -90,7 +90,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         private List<string> filetype = new List<string> { "DOC", "DOCX", "TXT", "PPT", "PPTX", "PDF", "XLSX", "XLS", "XML"};
         private List<string> imagetype = new List<string> { "JPG", "PNG", "JPEG" };
 
-        FenbeTec.Model.ErrorCode _error = new FenbeTec.Model.ErrorCode();
+        FenbeTec.ErrorCode _error = new FenbeTec.ErrorCode();
         //Menu_MessageBox
         MessagePrompt messagePrompt;
         private string renameext = "";

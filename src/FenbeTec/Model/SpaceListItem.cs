@@ -5,7 +5,7 @@ using System.Windows;
 using Microsoft.Phone.Info;
 namespace FenbeTec
 {
-    public class BackUpDataItem : INotifyPropertyChanged
+    public class SpaceListItem : INotifyPropertyChanged
     {
 
         private bool _IsFolder;
