@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Media.Imaging;
 using System.Xml.Linq;
 using Coding4Fun.Phone.Controls;
 using Microsoft.Phone.Controls;
@@ -542,6 +543,11 @@ namespace PhoneStandIn
                 return;
             }
             if (e is ProgressBar) progress = true;
+            if (e is Image && ((Image)e).Source is BitmapImage && ((BitmapImage)((Image)e).Source).UriSource != null)
+            {
+                Uri uri = ((BitmapImage)((Image)e).Source).UriSource;
+                texts.Add("[" + (uri.IsAbsoluteUri ? uri.OriginalString : uri.OriginalString.Substring(uri.OriginalString.LastIndexOf('/') + 1)) + "]");
+            }
             foreach (FrameworkElement c in e.LogicalChildren) Texts(c, texts, ref progress);
         }
     }

@@ -149,7 +149,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                 {
                     _pagetitle.NowFolderID = PhoneApplicationService.Current.State["NowFolderRoot"].ToString();
 
-                    OpenFolderBrowse(PhoneApplicationService.Current.State["NowFolderRoot"].ToString(),1);
+                    OpenFolder(PhoneApplicationService.Current.State["NowFolderRoot"].ToString());
                 }
         }
 
@@ -561,7 +561,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                 if (doc.Element("status").Value.ToString() == "0")
                 {
                     _ProgressFull.HideProgress();
-                    OpenFolderBrowse(_pagetitle.NowFolderID,1);
+                    OpenFolder(_pagetitle.NowFolderID);
 
                 }
                 else
