@@ -295,6 +295,7 @@ namespace FenbeTec.Views.FunctionView
                     }
                     else
                     {
+                        _list.Clear();
                         OpenSearchFile();                    
                     }
                 }
@@ -419,6 +420,7 @@ namespace FenbeTec.Views.FunctionView
                     }
                     else
                     {
+                        _list.Clear();
                         OpenSearchFile();  
                     }
                 }
@@ -481,6 +483,7 @@ namespace FenbeTec.Views.FunctionView
                     }
                     else
                     {
+                        _list.Clear();
                         OpenSearchFile();
                     }
                 }
