@@ -102,6 +102,8 @@ namespace FenbeTec.Views
 
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
         {
+            if (PhoneApplicationService.Current.State.ContainsKey("NowFolderRoot"))
+                PhoneApplicationService.Current.State.Remove("NowFolderRoot");
         }
 
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)

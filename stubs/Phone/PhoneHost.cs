@@ -478,6 +478,13 @@ namespace PhoneStandIn
                 if (!string.IsNullOrEmpty(e.Name) || t.Length > 0) lines.Add(indent + Label(e.Name, t));
             }
             else if (e is ContextMenu) { }
+            else if (e is Image)
+            {
+                List<string> t = new List<string>();
+                bool progress = false;
+                Texts(e, t, ref progress);
+                if (t.Count > 0) lines.Add(indent + Label(e.Name, t[0]));
+            }
             else if (e is ItemsControl)
             {
                 ItemsControl ic = (ItemsControl)e;

@@ -343,6 +343,7 @@ namespace FenbeTec
             string[] loginName = new string[2];
             int inta = input.LastIndexOf( "." );
             int intb = input.Length;
+            if ( inta < 0 ) inta = intb;
             loginName[0] = input.Substring( 0, inta );
             loginName[1] = input.Substring( inta, intb-inta );
             return loginName;

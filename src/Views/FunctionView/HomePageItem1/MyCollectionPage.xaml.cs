@@ -44,6 +44,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             if (root.Element("status").Value == "0")
             {
                 _pagetitle.ParentFolderID = root.Element("parentfolder").Element("id").Value;
+                _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
                 CollectionList.ItemsSource = getfolder.LoadData(root.Elements().Where(c => c.Name == "folder" || c.Name == "file"));
             }
             else

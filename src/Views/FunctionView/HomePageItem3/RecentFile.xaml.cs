@@ -389,7 +389,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
         {
 
             MessageBoxResult result =
-                    MessageBox.Show(Res.LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(Res.LocalizedStrings.getString("dialog_delete_confirm"), _recentitem.FileID),
+                    MessageBox.Show(Res.LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(Res.LocalizedStrings.getString("dialog_delete_confirm"), _recentitem.FileName),
                     "BRIVERIA WebStorage",
                     MessageBoxButton.OKCancel);
             _Progress.ShowProgress("", 150, 5);

@@ -116,7 +116,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             _pagetitle.ParentFolderID = "";
             _pagetitle.GetNowTitle(FenbeTec.Res.LocalizedStrings.getString("Share_MyShares"),
                 PageTitleNavigation.PAGEEVTNE.PUSH);
-            OpenFolder("-3");
+            OpenFolder("");
             this.Loaded += new RoutedEventHandler(MainPage_Loaded);
         }
 

@@ -371,7 +371,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
                 protected void MenuDelete_click(object sender, RoutedEventArgs e)
         {
             
-            MessageBoxResult w = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(FenbeTec.Res.LocalizedStrings.getString("dialog_delete_confirm"), _recentitem.FileID), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
+            MessageBoxResult w = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(FenbeTec.Res.LocalizedStrings.getString("dialog_delete_confirm"), _recentitem.FileName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
             _Progress.ShowProgress("", 150, 5);
             if (w == MessageBoxResult.OK)
             {

@@ -1,0 +1,267 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Xml.Linq;
+using Com.Webstorage.Api;
+using Com.Webstorage.Api.Http;
+using Xunit;
+
+namespace FenbeTec.Tests
+{
+    public class FolderTests
+    {
+        const string Empty = "No files or folders here.";
+
+        static Phone SignedIn()
+        {
+            Phone p = new Phone();
+            p.SignUp();
+            return p;
+        }
+
+        static FenbeTec.Model.Token Token()
+        {
+            return ((App)System.Windows.Application.Current).App_Token;
+        }
+
+        /// <summary>Stores a file in the cloud as another device would ("" = My Sync Folder); its id.</summary>
+        static string Upload(Phone p, string parent, string name)
+        {
+            FenbeTec.Model.Token t = Token();
+            string id = null;
+            SimpleUpload po = new SimpleUpload
+            {
+                url = "https://" + t.Webrelay + "/webrelay/directupload/" + t.TokenString + "/?dis=1",
+                parameters = new Dictionary<string, object> { { "pa", parent }, { "rn", Convert.ToBase64String(Encoding.UTF8.GetBytes(name)) }, { "filename", name }, { "udata", new byte[] { 1, 2, 3 } } }
+            };
+            po.UploadCompleted += (s, e) => id = XElement.Parse(e.Result).Element("fileid").Value;
+            po.Submit();
+            p.Do("show");
+            return id;
+        }
+
+        static string Mkdir(Phone p, string parent, string name)
+        {
+            FenbeTec.Model.Token t = Token();
+            string id = null;
+            InfoRelay ir = new InfoRelay("https://" + t.Inforelay);
+            ir.ApiCompleted += (s, e) => id = XElement.Parse(e.Result).Element("id").Value;
+            ir.FolderCreate(t.TokenString, t.Id, parent, name);
+            p.Do("show");
+            return id;
+        }
+
+        /// <summary>What the phone printed (message boxes, launchers) while the commands ran.</summary>
+        static string Printed(Phone p, params string[] commands)
+        {
+            int start = p.Output.ToString().Length;
+            p.Do(commands);
+            return p.Output.ToString().Substring(start);
+        }
+
+        static string Picture()
+        {
+            string path = Path.Combine(Directory.CreateTempSubdirectory("fenbetec-pic").FullName, "p.jpg");
+            File.WriteAllBytes(path, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+            return path;
+        }
+
+        [Fact]
+        public void MySyncFolderCreatesOpensRefreshesAndUploadsAPicture()
+        {
+            Phone p = SignedIn();
+            Assert.Contains("0: " + Empty, p.Do("tap MySyncFolderTile"));
+            Assert.Contains("| Docs |", p.Do("appmenu 1", "input Docs"));
+            Upload(p, "", "late.txt");
+            Assert.Contains("| late.txt |", p.Do("appbar 1"));
+            string docs = p.Do("select MySycnPFolderList 0");
+            Assert.Contains("\nDocs", docs);
+            Assert.Contains("0: " + Empty, docs);
+            Assert.Contains("| pic.jpg |", p.Do("appmenu 0", "photo " + Picture(), "input pic"));
+            string root = p.Do("back");
+            Assert.Contains("| Docs |", root);
+            Assert.DoesNotContain("pic.jpg", root);
+            Assert.StartsWith("== FenbeTec.Views.Home", p.Do("back"));
+        }
+
+        [Fact]
+        public void MyBackupsListsItsRootOpensFoldersAndGoesBack()
+        {
+            Phone p = SignedIn();
+            Mkdir(p, "-3", "Old");
+            Upload(p, "-3", "b.txt");
+            string list = p.Do("tap BackUpDataTile");
+            Assert.Contains("0: [icon_folder.png] | Old |", list);
+            Assert.Contains("1: [icon_txt.png] | b.txt |", list);
+            Assert.Contains("0: " + Empty, p.Do("select BackUpList 0"));
+            Assert.Contains("| b.txt |", p.Do("back"));
+            Assert.StartsWith("== FenbeTec.Views.Home", p.Do("back"));
+        }
+
+        [Fact]
+        public void MyCollectionListsTheCollectionOpensFoldersAndGoesBack()
+        {
+            Phone p = SignedIn();
+            string fav = Mkdir(p, "0", "Fav");
+            Upload(p, fav, "in.txt");
+            string list = p.Do("tap MyCollectionTile");
+            Assert.StartsWith("== FenbeTec.Views.FunctionView.HomePageItem1.MyCollectionPage", list);
+            Assert.Contains("0: Fav |", list);
+            string inside = p.Do("select CollectionList 0");
+            Assert.Contains("\nFav", inside);
+            Assert.Contains("0: in.txt |", inside);
+            string back = p.Do("back");
+            Assert.Contains("\nMy Collection", back);
+            Assert.Contains("0: Fav |", back);
+            Assert.StartsWith("== FenbeTec.Views.Home", p.Do("back"));
+        }
+
+        [Fact]
+        public void StarredListsFoldersThenFilesStarredOnOtherPages()
+        {
+            Phone p = SignedIn();
+            Upload(p, "", "a.txt");
+            Upload(p, "", "z.txt");
+            p.Do("tap MySyncFolderTile", "appmenu 1", "input Docs");
+            string sync = p.Do("hold MySycnPFolderList 1", "menu 0", "hold MySycnPFolderList 0", "menu 0");
+            Assert.Contains("| Docs | ", sync);
+            Assert.Contains("| a.txt |", sync);
+            Assert.Equal(2, sync.Split("[icon_star_on.png]").Length - 1);
+            string starred = p.Do("back", "tap StarTile");
+            Assert.Contains("0: Docs\n", starred.Replace("\r", ""));
+            Assert.Contains("1: a.txt\n", starred.Replace("\r", ""));
+            Assert.DoesNotContain("z.txt", starred);
+            Assert.DoesNotContain("a.txt", p.Do("hold StarredList 1", "menu remove star"));
+        }
+
+        [Fact]
+        public void RecentChangesGroupsNewFilesUnderToday()
+        {
+            Phone p = SignedIn();
+            Upload(p, "", "fresh.txt");
+            string list = p.Do("tap RecentChangesTile").Replace("\r", "");
+            Assert.Contains("-- Today\n  0: fresh.txt", list);
+        }
+
+        [Fact]
+        public void MusicAndPhotosListTheirOwnKinds()
+        {
+            Phone p = SignedIn();
+            Upload(p, "", "song.mp3");
+            Upload(p, "", "pic.jpg");
+            string music = p.Do("tap MusicTile");
+            Assert.Contains("0: song.mp3", music);
+            Assert.DoesNotContain("pic.jpg", music);
+            string photos = p.Do("back", "tap PhotoTile");
+            Assert.Contains("0: pic.jpg", photos);
+            Assert.DoesNotContain("song.mp3", photos);
+        }
+
+        [Fact]
+        public void MySharesListsSharedEntriesKeepsThemWhenStarredAndUnshares()
+        {
+            Phone p = SignedIn();
+            Upload(p, "", "a.txt");
+            Assert.Contains("0: " + Empty, p.Do("tap MySharesTile"));
+            p.Do("back", "tap MySyncFolderTile");
+            Assert.Contains("[MessageBox] Share code: ", Printed(p, "hold MySycnPFolderList 0", "menu get share code"));
+            Assert.Contains("| a.txt |", p.Do("back", "tap MySharesTile"));
+            Assert.Contains("3.00B | [icon_star_on.png]", p.Do("hold SharedList 0", "menu 0"));
+            Assert.Contains("0: " + Empty, p.Do("hold SharedList 0", "menu unshare"));
+        }
+
+        [Fact]
+        public void ItemActionsStarShareRenameAndDelete()
+        {
+            Phone p = SignedIn();
+            Upload(p, "", "a.txt");
+            p.Do("tap MySyncFolderTile");
+            Assert.Contains("[icon_star_on.png]", p.Do("hold MySycnPFolderList 0", "menu add star"));
+            Assert.Contains("[icon_star_off.png]", p.Do("hold MySycnPFolderList 0", "menu remove star"));
+            string mail = Printed(p, "hold MySycnPFolderList 0", "menu share");
+            string code = Printed(p, "hold MySycnPFolderList 0", "menu get share code").Trim().Substring("[MessageBox] Share code: ".Length);
+            Assert.Contains("[Email] to: , subject: a@b.cd shared a file with you", mail);
+            Assert.Contains("https://share.webstorage.local/s/" + code, mail);
+            Assert.Contains("share code: " + code, mail);
+            Assert.Contains("[InputPrompt] Enter a name: = a", p.Do("hold MySycnPFolderList 0", "menu rename"));
+            Assert.Contains("| b.txt |", p.Do("input b"));
+            Assert.Contains("Are you sure you want to delete \"b.txt\"?", Printed(p, "answer cancel", "hold MySycnPFolderList 0", "menu delete"));
+            Assert.Contains("| b.txt |", p.Do("show"));
+            Assert.Contains("0: " + Empty, p.Do("answer ok", "hold MySycnPFolderList 0", "menu delete"));
+        }
+
+        [Fact]
+        public void OpeningAFilePlaysShowsBrowsesOrRefuses()
+        {
+            Phone p = SignedIn();
+            Upload(p, "", "data.zip");
+            string txt = Upload(p, "", "notes.txt");
+            string jpg = Upload(p, "", "pic.jpg"), mp3 = Upload(p, "", "song.mp3");
+            p.Do("tap MySyncFolderTile");
+            string tail = "/?dis=79121237&fi=";
+            Assert.Contains("[MediaPlayer] https://wr.webstorage.local/webrelay/directdownload/" + Token().TokenString + tail + mp3 + "&pv=1", Printed(p, "select MySycnPFolderList 3"));
+            Assert.Contains("[WebBrowser] https://wr.webstorage.local/webrelay/directdownload/" + Token().TokenString + tail + txt + "&pv=1", Printed(p, "select MySycnPFolderList 1"));
+            Assert.Contains("[MessageBox] This file type is not supported.", Printed(p, "select MySycnPFolderList 0"));
+            string viewer = p.Do("select MySycnPFolderList 2");
+            Assert.StartsWith("== FenbeTec.Views.FunctionView.PhotoViewer", viewer);
+            Assert.Contains("PhotoImage: [https://wr.webstorage.local/webrelay/directdownload/" + Token().TokenString + tail + jpg + "&pv=1]", viewer);
+            Assert.Contains("| pic.jpg |", p.Do("back"));
+        }
+
+        [Fact]
+        public void NewFolderNamesAreChecked()
+        {
+            Phone p = SignedIn();
+            p.Do("tap MySyncFolderTile", "appmenu 1", "input Docs");
+            Assert.Contains("[MessageBox] Please enter a name.", Printed(p, "appmenu 1", "input"));
+            foreach (string bad in new[] { "\\", "/", ":", "*", "?", "<", ">", "|", "[", "]", "+", "\"" })
+                Assert.Contains("[MessageBox] Please enter a valid name", Printed(p, "appmenu 1", "input a" + bad + "b"));
+            Assert.Contains("[MessageBox] A file or folder with this name already exists.", Printed(p, "appmenu 1", "input Docs"));
+            string list = p.Do("appmenu 1", "input-cancel");
+            Assert.Contains("0: [icon_folder.png] | Docs |", list);
+            Assert.DoesNotContain("  1: ", list);
+        }
+
+        [Fact]
+        public void RenameAndUploadNamesAreChecked()
+        {
+            Phone p = SignedIn();
+            p.Do("tap MySyncFolderTile", "appmenu 1", "input Docs");
+            Assert.Contains("[InputPrompt] Enter a name: = Docs", p.Do("hold MySycnPFolderList 0", "menu rename"));
+            Assert.Contains("| Papers |", p.Do("input Papers"));
+            Assert.Contains("[MessageBox] Please enter a name.", Printed(p, "hold MySycnPFolderList 0", "menu rename", "input"));
+            Assert.Contains("[MessageBox] Please enter a valid name", Printed(p, "hold MySycnPFolderList 0", "menu rename", "input a*b"));
+            p.Do("appmenu 0", "photo " + Picture());
+            Assert.Contains("[MessageBox] Please enter a name.", Printed(p, "input"));
+            Assert.Contains("[MessageBox] Please enter a valid name", Printed(p, "input a?b"));
+            string list = p.Do("input-cancel");
+            Assert.DoesNotContain("[InputPrompt]", list);
+            Assert.DoesNotContain(".jpg", list + p.Do("appmenu 0", "photo-cancel"));
+        }
+
+        [Fact]
+        public void RecentListsAskToDeleteAFileByItsName()
+        {
+            Phone p = SignedIn();
+            Upload(p, "", "song.mp3");
+            p.Do("tap RecentChangesTile");
+            Assert.Contains("delete \"song.mp3\"?", Printed(p, "answer cancel", "hold RecentFileList 0", "menu delete"));
+            p.Do("back", "tap MusicTile");
+            Assert.Contains("0: song.mp3", p.Do("show"));
+            Assert.Contains("delete \"song.mp3\"?", Printed(p, "answer ok", "hold RecentMusicList 0", "menu delete"));
+            Assert.DoesNotContain("song.mp3", p.Do("show"));
+        }
+
+        [Fact]
+        public void FolderPagesOpenTheirRootAfterAPictureWasOpenedElsewhere()
+        {
+            Phone p = SignedIn();
+            Upload(p, "", "pic.jpg");
+            Assert.StartsWith("== FenbeTec.Views.FunctionView.PhotoViewer", p.Do("tap PhotoTile", "select myList 0"));
+            string printed = Printed(p, "back", "back", "tap MySyncFolderTile");
+            Assert.DoesNotContain("[MessageBox]", printed);
+            Assert.Contains("| pic.jpg |", p.Do("show"));
+        }
+    }
+}
