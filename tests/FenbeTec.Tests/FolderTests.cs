@@ -25,22 +25,6 @@ namespace FenbeTec.Tests
             return ((App)System.Windows.Application.Current).App_Token;
         }
 
-        /// <summary>Stores a file in the cloud as another device would ("" = My Sync Folder); its id.</summary>
-        static string Upload(Phone p, string parent, string name)
-        {
-            FenbeTec.Model.Token t = Token();
-            string id = null;
-            SimpleUpload po = new SimpleUpload
-            {
-                url = "https://" + t.Webrelay + "/webrelay/directupload/" + t.TokenString + "/?dis=1",
-                parameters = new Dictionary<string, object> { { "pa", parent }, { "rn", Convert.ToBase64String(Encoding.UTF8.GetBytes(name)) }, { "filename", name }, { "udata", new byte[] { 1, 2, 3 } } }
-            };
-            po.UploadCompleted += (s, e) => id = XElement.Parse(e.Result).Element("fileid").Value;
-            po.Submit();
-            p.Do("show");
-            return id;
-        }
-
         static string Mkdir(Phone p, string parent, string name)
         {
             FenbeTec.Model.Token t = Token();
@@ -60,25 +44,18 @@ namespace FenbeTec.Tests
             return p.Output.ToString().Substring(start);
         }
 
-        static string Picture()
-        {
-            string path = Path.Combine(Directory.CreateTempSubdirectory("fenbetec-pic").FullName, "p.jpg");
-            File.WriteAllBytes(path, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
-            return path;
-        }
-
         [Fact]
         public void MySyncFolderCreatesOpensRefreshesAndUploadsAPicture()
         {
             Phone p = SignedIn();
             Assert.Contains("0: " + Empty, p.Do("tap MySyncFolderTile"));
             Assert.Contains("| Docs |", p.Do("appmenu 1", "input Docs"));
-            Upload(p, "", "late.txt");
+            p.Upload("", "late.txt");
             Assert.Contains("| late.txt |", p.Do("appbar 1"));
             string docs = p.Do("select MySycnPFolderList 0");
             Assert.Contains("\nDocs", docs);
             Assert.Contains("0: " + Empty, docs);
-            Assert.Contains("| pic.jpg |", p.Do("appmenu 0", "photo " + Picture(), "input pic"));
+            Assert.Contains("| pic.jpg |", p.Do("appmenu 0", "photo " + Phone.TempFile("p.jpg", new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 }), "input pic"));
             string root = p.Do("back");
             Assert.Contains("| Docs |", root);
             Assert.DoesNotContain("pic.jpg", root);
@@ -90,7 +67,7 @@ namespace FenbeTec.Tests
         {
             Phone p = SignedIn();
             Mkdir(p, "-3", "Old");
-            Upload(p, "-3", "b.txt");
+            p.Upload("-3", "b.txt");
             string list = p.Do("tap BackUpDataTile");
             Assert.Contains("0: [icon_folder.png] | Old |", list);
             Assert.Contains("1: [icon_txt.png] | b.txt |", list);
@@ -104,7 +81,7 @@ namespace FenbeTec.Tests
         {
             Phone p = SignedIn();
             string fav = Mkdir(p, "0", "Fav");
-            Upload(p, fav, "in.txt");
+            p.Upload(fav, "in.txt");
             string list = p.Do("tap MyCollectionTile");
             Assert.StartsWith("== FenbeTec.Views.FunctionView.HomePageItem1.MyCollectionPage", list);
             Assert.Contains("0: Fav |", list);
@@ -121,8 +98,8 @@ namespace FenbeTec.Tests
         public void StarredListsFoldersThenFilesStarredOnOtherPages()
         {
             Phone p = SignedIn();
-            Upload(p, "", "a.txt");
-            Upload(p, "", "z.txt");
+            p.Upload("", "a.txt");
+            p.Upload("", "z.txt");
             p.Do("tap MySyncFolderTile", "appmenu 1", "input Docs");
             string sync = p.Do("hold MySycnPFolderList 1", "menu 0", "hold MySycnPFolderList 0", "menu 0");
             Assert.Contains("| Docs | ", sync);
@@ -139,7 +116,7 @@ namespace FenbeTec.Tests
         public void RecentChangesGroupsNewFilesUnderToday()
         {
             Phone p = SignedIn();
-            Upload(p, "", "fresh.txt");
+            p.Upload("", "fresh.txt");
             string list = p.Do("tap RecentChangesTile").Replace("\r", "");
             Assert.Contains("-- Today\n  0: fresh.txt", list);
         }
@@ -148,8 +125,8 @@ namespace FenbeTec.Tests
         public void MusicAndPhotosListTheirOwnKinds()
         {
             Phone p = SignedIn();
-            Upload(p, "", "song.mp3");
-            Upload(p, "", "pic.jpg");
+            p.Upload("", "song.mp3");
+            p.Upload("", "pic.jpg");
             string music = p.Do("tap MusicTile");
             Assert.Contains("0: song.mp3", music);
             Assert.DoesNotContain("pic.jpg", music);
@@ -162,7 +139,7 @@ namespace FenbeTec.Tests
         public void MySharesListsSharedEntriesKeepsThemWhenStarredAndUnshares()
         {
             Phone p = SignedIn();
-            Upload(p, "", "a.txt");
+            p.Upload("", "a.txt");
             Assert.Contains("0: " + Empty, p.Do("tap MySharesTile"));
             p.Do("back", "tap MySyncFolderTile");
             Assert.Contains("[MessageBox] Share code: ", Printed(p, "hold MySycnPFolderList 0", "menu get share code"));
@@ -175,7 +152,7 @@ namespace FenbeTec.Tests
         public void ItemActionsStarShareRenameAndDelete()
         {
             Phone p = SignedIn();
-            Upload(p, "", "a.txt");
+            p.Upload("", "a.txt");
             p.Do("tap MySyncFolderTile");
             Assert.Contains("[icon_star_on.png]", p.Do("hold MySycnPFolderList 0", "menu add star"));
             Assert.Contains("[icon_star_off.png]", p.Do("hold MySycnPFolderList 0", "menu remove star"));
@@ -195,9 +172,9 @@ namespace FenbeTec.Tests
         public void OpeningAFilePlaysShowsBrowsesOrRefuses()
         {
             Phone p = SignedIn();
-            Upload(p, "", "data.zip");
-            string txt = Upload(p, "", "notes.txt");
-            string jpg = Upload(p, "", "pic.jpg"), mp3 = Upload(p, "", "song.mp3");
+            p.Upload("", "data.zip");
+            string txt = p.Upload("", "notes.txt");
+            string jpg = p.Upload("", "pic.jpg"), mp3 = p.Upload("", "song.mp3");
             p.Do("tap MySyncFolderTile");
             string tail = "/?dis=79121237&fi=";
             Assert.Contains("[MediaPlayer] https://wr.webstorage.local/webrelay/directdownload/" + Token().TokenString + tail + mp3 + "&pv=1", Printed(p, "select MySycnPFolderList 3"));
@@ -232,7 +209,7 @@ namespace FenbeTec.Tests
             Assert.Contains("| Papers |", p.Do("input Papers"));
             Assert.Contains("[MessageBox] Please enter a name.", Printed(p, "hold MySycnPFolderList 0", "menu rename", "input"));
             Assert.Contains("[MessageBox] Please enter a valid name", Printed(p, "hold MySycnPFolderList 0", "menu rename", "input a*b"));
-            p.Do("appmenu 0", "photo " + Picture());
+            p.Do("appmenu 0", "photo " + Phone.TempFile("p.jpg", new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 }));
             Assert.Contains("[MessageBox] Please enter a name.", Printed(p, "input"));
             Assert.Contains("[MessageBox] Please enter a valid name", Printed(p, "input a?b"));
             string list = p.Do("input-cancel");
@@ -244,7 +221,7 @@ namespace FenbeTec.Tests
         public void RecentListsAskToDeleteAFileByItsName()
         {
             Phone p = SignedIn();
-            Upload(p, "", "song.mp3");
+            p.Upload("", "song.mp3");
             p.Do("tap RecentChangesTile");
             Assert.Contains("delete \"song.mp3\"?", Printed(p, "answer cancel", "hold RecentFileList 0", "menu delete"));
             p.Do("back", "tap MusicTile");
@@ -257,7 +234,7 @@ namespace FenbeTec.Tests
         public void FolderPagesOpenTheirRootAfterAPictureWasOpenedElsewhere()
         {
             Phone p = SignedIn();
-            Upload(p, "", "pic.jpg");
+            p.Upload("", "pic.jpg");
             Assert.StartsWith("== FenbeTec.Views.FunctionView.PhotoViewer", p.Do("tap PhotoTile", "select myList 0"));
             string printed = Printed(p, "back", "back", "tap MySyncFolderTile");
             Assert.DoesNotContain("[MessageBox]", printed);

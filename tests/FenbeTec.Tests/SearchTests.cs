@@ -20,27 +20,11 @@ namespace FenbeTec.Tests
             Phone phone = new Phone();
             phone.SignUp();
             phone.Do("tap MySyncFolderTile", "appmenu 1", "input Reports", "back");
-            Upload("", "report.jpg");
-            Upload("", "report.txt");
-            Upload((string)Nodes().Single(n => (string)n.Attribute("name") == "Reports").Attribute("id"), "inner.txt");
+            phone.Upload("", "report.jpg");
+            phone.Upload("", "report.txt");
+            phone.Upload((string)Phone.Nodes().Single(n => (string)n.Attribute("name") == "Reports").Attribute("id"), "inner.txt");
             phone.Do("appbar 0");
             return phone;
-        }
-
-        static void Upload(string folder, string name)
-        {
-            Token token = ((App)Application.Current).App_Token;
-            new SimpleUpload
-            {
-                url = "https://" + token.Webrelay + "/webrelay/directupload/" + token.TokenString + "/?dis=X",
-                parameters = new Dictionary<string, object> { { "at", "" }, { "pa", folder }, { "rn", Convert.ToBase64String(Encoding.UTF8.GetBytes(name)) },
-                                                             { "filename", name }, { "udata", new MemoryStream(new byte[] { 1 }) } }
-            }.Submit();
-        }
-
-        static XElement[] Nodes()
-        {
-            return XDocument.Load(Path.Combine(Environment.GetEnvironmentVariable("FENBETEC_CLOUD"), "index.xml")).Root.Elements("node").ToArray();
         }
 
         static string Search(Phone phone, string keyword, params string[] ticks)
@@ -53,7 +37,7 @@ namespace FenbeTec.Tests
 
         static string[] Saved()
         {
-            return Nodes().Where(n => (string)n.Attribute("parent") == "-13").Select(n => (string)n.Attribute("name")).ToArray();
+            return Phone.Nodes().Where(n => (string)n.Attribute("parent") == "-13").Select(n => (string)n.Attribute("name")).ToArray();
         }
 
         [Fact]

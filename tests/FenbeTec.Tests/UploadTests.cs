@@ -23,27 +23,18 @@ namespace FenbeTec.Tests
         /// <summary>The names of the uploaded files in the cloud store.</summary>
         static string[] Uploaded()
         {
-            return Index().Elements("node").Where(n => (string)n.Attribute("folder") == "0")
+            return Phone.Nodes().Where(n => (string)n.Attribute("folder") == "0")
                 .Select(n => (string)n.Attribute("name")).ToArray();
         }
 
         /// <summary>The bytes the cloud store holds for the file of that name.</summary>
         static byte[] Stored(string name)
         {
-            XElement node = Index().Elements("node").Single(n => (string)n.Attribute("name") == name);
+            XElement node = Phone.Nodes().Single(n => (string)n.Attribute("name") == name);
             return File.ReadAllBytes(Path.Combine(Cloud, "files", (string)node.Attribute("id")));
         }
 
         static string Cloud => Environment.GetEnvironmentVariable("FENBETEC_CLOUD");
-
-        static XElement Index() => XDocument.Load(Path.Combine(Cloud, "index.xml")).Root;
-
-        static string TempFile(string name, byte[] bytes)
-        {
-            string path = Path.Combine(Directory.CreateTempSubdirectory("fenbetec-up").FullName, name);
-            File.WriteAllBytes(path, bytes);
-            return path;
-        }
 
         /// <summary>A 16000 Hz 16-bit mono WAV of that many seconds.</summary>
         static byte[] Wav(int seconds, out byte[] samples)
@@ -66,7 +57,7 @@ namespace FenbeTec.Tests
             Phone phone = CreateMenu();
             byte[] photo = Encoding.ASCII.GetBytes("\u00ff\u00d8 a camera picture");
             Assert.StartsWith("== FenbeTec.Views.FunctionView.UpLoadFunction.TakePhotoPage", phone.Do("tap btn_Snapshot"));
-            Assert.Contains("[InputPrompt]", phone.Do("photo " + TempFile("cam.jpg", photo)));
+            Assert.Contains("[InputPrompt]", phone.Do("photo " + Phone.TempFile("cam.jpg", photo)));
             string screen = phone.Do("input shot");
             Assert.StartsWith(Folder, screen);
             Assert.Contains("shot.jpg", screen);
@@ -78,7 +69,7 @@ namespace FenbeTec.Tests
         {
             Phone phone = CreateMenu();
             Wav(3, out byte[] samples);
-            phone.Do("tap btn_Microphone", "mic " + TempFile("voice.wav", Wav(5, out _)), "appbar 0");
+            phone.Do("tap btn_Microphone", "mic " + Phone.TempFile("voice.wav", Wav(5, out _)), "appbar 0");
             Assert.Contains("txtTimeSpan: 00:00:03", phone.Do("wait 3000"));
             Assert.Contains("[appbar] 0:record 1:play 2:stop(disabled) 3:save", phone.Do("appbar 2"));
             Assert.Contains("2:stop 3:save(disabled)", phone.Do("appbar 1"));
@@ -133,7 +124,7 @@ namespace FenbeTec.Tests
         public void BadNamesShowMessagesAndUploadNothing()
         {
             Phone phone = CreateMenu();
-            phone.Do("tap btn_Snapshot", "photo " + TempFile("p.jpg", new byte[] { 1, 2, 3 }));
+            phone.Do("tap btn_Snapshot", "photo " + Phone.TempFile("p.jpg", new byte[] { 1, 2, 3 }));
             Assert.Contains("[InputPrompt]", phone.Do("input"));           // asked again
             Assert.Contains("[InputPrompt]", phone.Do("input a/b"));
             Assert.Contains("[MessageBox] Please enter a name.", phone.Output.ToString());
