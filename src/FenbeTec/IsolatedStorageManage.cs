@@ -78,19 +78,21 @@ namespace FenbeTec
                 {
                     IsolatedStorageFileStream userInfoFile;
                     userInfoFile = myIsolatedStorage.OpenFile(FileKey, FileMode.Open, FileAccess.Read);
-                    StreamReader userInfoReader = new StreamReader(userInfoFile);
-                    XDocument doc = XDocument.Parse(userInfoReader.ReadToEnd());
+                    using (StreamReader userInfoReader = new StreamReader(userInfoFile))
+                    {
+                        XDocument doc = XDocument.Parse(userInfoReader.ReadToEnd());
 
-                    XElement element = doc.Root;
-                    p_Token.Id = element.Element("Id").Value;
-                    p_Token.Password = element.Element("Password").Value;
-                    p_Token.TokenString = element.Element("TokenString").Value;
-                    p_Token.Inforelay = element.Element("Inforelay").Value;
-                    p_Token.Webrelay = element.Element("Webrelay").Value;
-                    p_Token.Searchserver = element.Element("searchserver").Value;
-                    p_Token.Servicegateway = element.Element("Servicegateway").Value;
-                    userInfoFile.Close();
-                    userInfoReader.Close();
+                        XElement element = doc.Root;
+                        p_Token.Id = element.Element("Id").Value;
+                        p_Token.Password = element.Element("Password").Value;
+                        p_Token.TokenString = element.Element("TokenString").Value;
+                        p_Token.Inforelay = element.Element("Inforelay").Value;
+                        p_Token.Webrelay = element.Element("Webrelay").Value;
+                        p_Token.Searchserver = element.Element("searchserver").Value;
+                        p_Token.Servicegateway = element.Element("Servicegateway").Value;
+                        userInfoFile.Close();
+                        userInfoReader.Close();
+                    }
 
 
                 }
@@ -208,13 +210,15 @@ namespace FenbeTec
             {
                 IsolatedStorageFileStream filesortFile;
                 filesortFile = myIsolatedStorage.OpenFile(FileKey, FileMode.Open, FileAccess.Read);
-                StreamReader filesortReader = new StreamReader(filesortFile);
-                XDocument doc = XDocument.Parse(filesortReader.ReadToEnd());
+                using (StreamReader filesortReader = new StreamReader(filesortFile))
+                {
+                    XDocument doc = XDocument.Parse(filesortReader.ReadToEnd());
 
-                XElement element = doc.Root;
-                filesort = element.Element("FileSort").Value;
-                filesortFile.Close();
-                filesortReader.Close();
+                    XElement element = doc.Root;
+                    filesort = element.Element("FileSort").Value;
+                    filesortFile.Close();
+                    filesortReader.Close();
+                }
             }
             return int.Parse(filesort);
         }

@@ -1,5 +1,6 @@
 using System.IO.IsolatedStorage;
 using System.Windows;
+using System.Xml.Linq;
 using Xunit;
 
 namespace FenbeTec.Tests
@@ -140,6 +141,22 @@ namespace FenbeTec.Tests
             Assert.True(phone.Host.Ended);
             phone.Start();
             Assert.StartsWith("== FenbeTec.Views.OOBE.OOBEPage1", phone.Do("show"));
+        }
+
+        [Fact]
+        public void ANewTokenIsKeptInTheSettingsStore()
+        {
+            Model.Token token = new Model.Token { Id = "a@b.cd", TokenString = "t1" };
+            Model.TokenDataStore.Token = token;
+            Assert.Same(token, IsolatedStorageSettings.ApplicationSettings["SGW.TOKEN"]);
+        }
+
+        [Fact]
+        public void TheProvisionIsWellFormedXml()
+        {
+            XElement provision = XElement.Parse(new Model.Provison().toXml());
+            Assert.Equal("provision", provision.Name.LocalName);
+            Assert.Equal("0", provision.Element("clienttype").Value);
         }
     }
 }

@@ -123,7 +123,7 @@ namespace FenbeTec.Views
                     _Progress.HideProgress();
                 }
             }
-            catch (ArgumentNullException)
+            catch (Exception)
             {
                 MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
                 _Progress.HideProgress();
@@ -170,7 +170,7 @@ namespace FenbeTec.Views
 
                 _Progress.HideProgress();
             }
-            catch (ArgumentNullException)
+            catch (Exception)
             {
                 MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
                 _Progress.HideProgress();
@@ -181,6 +181,7 @@ namespace FenbeTec.Views
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
             NavigationService.Navigate(new Uri("/Views/OOBE/NewEntry.xaml", UriKind.Relative));
+            e.Cancel = true;
         }
     }
 }

@@ -149,10 +149,15 @@ namespace FenbeTec.Views
         void sp_ApiCompleted(object sender, Com.Webstorage.Api.Http.DownloadStringCompletedEventArgs e)
         {
             _Progress.HideProgress();
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                return;
+            }
 
             XDocument xd = XDocument.Parse(e.Result);
             XElement xe = xd.Root;
-            string status = xe.Element("status").Value;
+            string status = (string)xe.Element("status");
             switch (status)
             {
                 case "0":

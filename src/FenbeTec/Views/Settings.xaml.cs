@@ -51,6 +51,7 @@ namespace FenbeTec.Views
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
             this.NavigationService.GoBack();
+            e.Cancel = true;
         }
 
 
@@ -62,6 +63,7 @@ namespace FenbeTec.Views
             string body = LocalizedStrings.getString("share_mailbody").Replace("^^","\n");
             emailComposeTask.To = "support@mailbox.example";
             emailComposeTask.Subject = String.Format(LocalizedStrings.getString("support_mail_title"), UserId.Text);
+            emailComposeTask.Body = body;
             emailComposeTask.Show();
         }
 

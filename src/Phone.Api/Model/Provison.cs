@@ -57,7 +57,8 @@ namespace FenbeTec.Model
                 .Append("</uuid>")
                 .Append("<mac>")
                 .Append(_mac)
-                .Append("</mac>");
+                .Append("</mac>")
+                .Append("</provision>");
 
             return strB.ToString();
         }

@@ -25,6 +25,7 @@ namespace FenbeTec.Model
             set
             {
                 _token = value;
+                appSettings[TOKEN_KEY] = value;
                 NotifyTokenUpdated();
             }
         }

@@ -59,7 +59,7 @@ namespace FenbeTec
                     break;
 
                 case RegAuth.IsLength:
-                    if ((Regex.IsMatch(Password, @"^(?!.*[^\x21-\x7e])(?=.{8,25})(?=.*[a-zA-Z])(?=.*\d).*$")))
+                    if ((Regex.IsMatch(Password, @"^(?!.*[^\x21-\x7e])(?=.{8,25}$)(?=.*[a-zA-Z])(?=.*\d).*$")))
                     {
                         RegAuthMethod(RegAuth.IsPassTowEqual, ID, Password, PasswordTwo, ref isAuth);
                     }
@@ -70,6 +70,7 @@ namespace FenbeTec
                     }
 
                     break;
+                case RegAuth.IsEqualsIDPass:
                 case RegAuth.IsPassTowEqual:
 
                     if (Password.Equals(PasswordTwo))
