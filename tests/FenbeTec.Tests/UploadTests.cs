@@ -97,6 +97,17 @@ namespace FenbeTec.Tests
         }
 
         [Fact]
+        public void ASecondRecordingKeepsAllItsSamples()
+        {
+            Phone phone = CreateMenu();
+            string voice = "mic " + Phone.TempFile("voice.wav", Wav(2, out byte[] samples));
+            phone.Do("tap btn_Microphone", voice, "appbar 0", "wait 2000", "appbar 2", "appbar 3", "input first");
+            phone.Do("appbar 0", "tap btn_Microphone", voice, "appbar 0", "wait 2000", "appbar 2", "appbar 3");
+            Assert.StartsWith(Folder, phone.Do("input second"));
+            Assert.Equal(samples, Stored("second.wav").Skip(44).ToArray());
+        }
+
+        [Fact]
         public void NoteUploadsTheTypedTextAndDeleteDiscardsIt()
         {
             Phone phone = CreateMenu();

@@ -37,6 +37,7 @@ namespace FenbeTec.Views
         private byte[] gAudioBuffer;
         private MemoryStream gStream = new MemoryStream();
         private DispatcherTimer tDT;
+        private DispatcherTimer dt;
         SoundEffectInstance soundInstance;
         bool soundIsPlaying = false;
         private int _second = 0;
@@ -125,7 +126,7 @@ namespace FenbeTec.Views
             ((ApplicationBarIconButton)ApplicationBar.Buttons[3]).Text = LocalizedStrings.getString("app_bar_save");
             SetButtonStates(true, false, false);
 
-            DispatcherTimer dt = new DispatcherTimer();
+            dt = new DispatcherTimer();
             dt.Interval = TimeSpan.FromMilliseconds(33);
             dt.Tick += new EventHandler(dt_Tick);
             dt.Start();
@@ -225,7 +226,7 @@ namespace FenbeTec.Views
                 _PlayTimer.Tick -= new EventHandler(OnPlayTimerTick);
                 return;
             }
-            if (_second1 == 0)
+            if (_second1 < 0)
             {
                 _second1 = 59;
                 _minute1 -= 1;
@@ -236,7 +237,7 @@ namespace FenbeTec.Views
                 if (_hour1 != 0)
                     _hour1 -= 1;
             }
-            if (_second1 == 0)
+            if (_second1 < 0)
             {
                 _PlayTimer.Stop();
                 _PlayTimer.Tick -= new EventHandler(OnPlayTimerTick);
@@ -306,7 +307,7 @@ namespace FenbeTec.Views
                 _RecordTimer.Tick -= new EventHandler(OnTimerTick);
                 WavHeader.UpdateWavHeader(gStream);
             }
-            else if (soundInstance.State == SoundState.Playing) //play mode
+            else if (soundInstance != null && soundInstance.State == SoundState.Playing) //play mode
             {
                 soundInstance.Stop();
                 _PlayTimer.Stop();
@@ -351,7 +352,9 @@ namespace FenbeTec.Views
                 }
                 catch { }
             };
+            tDT.Stop();
             tDT = null;
+            dt.Stop();
 
             gMicrophone.BufferReady -= new EventHandler<EventArgs>(gMicrophone_BufferReady);
             gMicrophone.Stop();
@@ -410,6 +413,10 @@ namespace FenbeTec.Views
                     WriteStraminIsolatedStorage("cusrecord.wav", gStream);
 
                     gStream.Close();
+                    //the page is left when the upload completes
+                    gMicrophone.BufferReady -= new EventHandler<EventArgs>(gMicrophone_BufferReady);
+                    tDT.Stop();
+                    dt.Stop();
                     using (IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
                     {
                         using (IsolatedStorageFileStream wavFile = new IsolatedStorageFileStream("cusrecord.wav", FileMode.Open, isolatedStorage))
@@ -488,6 +495,12 @@ namespace FenbeTec.Views
                     NavigationService.GoBack();
                 }
                 post.UploadCompleted -= po_UploadCompleted;
+            }
+            else
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                NavigationService.GoBack();
             }
 
         }

@@ -187,6 +187,11 @@ namespace FenbeTec
                     _Progress.HideProgress();
                 }
             }
+            else
+            {
+                MessageBox.Show( LocalizedStrings.getString( "boxmsg_na_server" ) );
+                _Progress.HideProgress();
+            }
         }
 
         private void btn_Microphone_Click(object sender, RoutedEventArgs e)

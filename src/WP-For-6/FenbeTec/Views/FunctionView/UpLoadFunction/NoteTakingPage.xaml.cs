@@ -148,6 +148,12 @@ namespace FenbeTec.Views
 
                 post.UploadCompleted -= new SimpleUpload.UploadCompletedHandler(po_UploadCompleted);
             }
+            else
+            {
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                base.NavigationService.GoBack();
+            }
         }
 
         void DeleteRecording_Click(object sender, EventArgs e)

@@ -42,6 +42,7 @@ namespace FenbeTec.Views.FunctionView.UpLoadFunction
         private Stream ChoosePhoto = null;
         private Com.Webstorage.Api.InfoRelay _infoRelay;
         #endregion
+        private CameraCaptureTask cct = new CameraCaptureTask();
 
         public TakePhotoPage()
         {
@@ -52,13 +53,13 @@ namespace FenbeTec.Views.FunctionView.UpLoadFunction
 
             _token = (App.Current as App).App_Token;
             _infoRelay = new Com.Webstorage.Api.InfoRelay("https://" + _token.Inforelay);
+            cct.Completed += new EventHandler<PhotoResult>(cct_Completed);
             this.Loaded += new RoutedEventHandler(MainPage_Loaded);
         }
 
         private void MainPage_Loaded(object sender, RoutedEventArgs e)
         {
-            CameraCaptureTask cct = new CameraCaptureTask();
-            cct.Completed += new EventHandler<PhotoResult>(cct_Completed);
+            this.Loaded -= new RoutedEventHandler(MainPage_Loaded);
             cct.Show();
         }
 
@@ -170,6 +171,7 @@ namespace FenbeTec.Views.FunctionView.UpLoadFunction
             }
 
             this.post.UploadCompleted -= new Com.Webstorage.Api.Http.SimpleUpload.UploadCompletedHandler(po_UploadCompleted);
+            ChoosePhoto.Dispose();
         }
         
     }
