@@ -216,7 +216,7 @@ namespace FenbeTec
                 {
                     FolderID = folder.Element("id").Value,
                     CreateDate = d.ToString("yyyy/MM/dd HH:mm:ss"), IsFolder = false,
-                    Size = comm.ConvertSize(System.Convert.ToDecimal(folder.Element("size").Value)),
+                    Size = folder.Element("size") != null ? comm.ConvertSize(System.Convert.ToDecimal(folder.Element("size").Value)) : "",
                     FolderName = folder.Element("rawentryname").Value,
                     TypeStr = folderLevel[0],
                     TypeUrl = folderLevel[1],
@@ -269,7 +269,7 @@ namespace FenbeTec
                 {
                     FolderID = folder.Element("id").Value,
                     CreateDate = d.ToString("yyyy/MM/dd HH:mm:ss"),
-                    Size = comm.ConvertSize(System.Convert.ToDecimal(folder.Element("size").Value)),
+                    Size = folder.Element("size") != null ? comm.ConvertSize(System.Convert.ToDecimal(folder.Element("size").Value)) : "",
                     FolderName = folder.Element("rawentryname").Value,
                     TypeStr = "FOLDER",
                     TypeUrl ="/FenbeTec;component/Images/icon_folder.png",
@@ -303,7 +303,7 @@ namespace FenbeTec
             if (selectedFtype[1] == "1")
             {
 
-                foreach (string item in musictype)
+                foreach (string item in vediotype)
                 {
                     Exts += item + " ";
                 }
@@ -312,7 +312,7 @@ namespace FenbeTec
             if (selectedFtype[2] == "1")
             {
 
-                foreach (string item in musictype)
+                foreach (string item in filetype)
                 {
                     Exts += item + " ";
                 }
@@ -321,7 +321,7 @@ namespace FenbeTec
             if (selectedFtype[3] == "1")
             {
 
-                foreach (string item in musictype)
+                foreach (string item in imagetype)
                 {
                     Exts += item + " ";
                 }

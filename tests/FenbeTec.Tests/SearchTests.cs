@@ -119,5 +119,29 @@ namespace FenbeTec.Tests
             Assert.Contains("[InputPrompt] Enter a name: = Reports", phone.Do("hold SearchList 0", "menu rename"));
             Assert.Contains("  0: Reports2", phone.Do("input Reports2"));
         }
+
+        [Fact]
+        public void EmptyFolderRowInTheResultsCanBeTappedAndHeld()
+        {
+            Phone phone = Account();
+            phone.Do("back", "tap MySyncFolderTile", "appmenu 1", "input Empty", "back", "appbar 0");
+            Search(phone, "Emp");
+            Assert.Contains("  0: No files or folders here.", phone.Do("select SearchList 0"));
+            string screen = phone.Do("select SearchList 0", "hold SearchList 0");
+            Assert.DoesNotContain("[ContextMenu]", screen);
+            Assert.DoesNotContain("[Exception]", phone.Output.ToString());
+        }
+
+        [Fact]
+        public void NavigationTakesEachTickedKindAndEntriesWithoutSizeAreListed()
+        {
+            Phone phone = Account();
+            new SearchViewModel().SesrchNavigate("rep", "", "0|1|1|1");
+            Assert.Equal("WMV AVI MP4 DOC DOCX TXT PPT PPTX PDF XLSX XLS XML JPG PNG JPEG ", SearchViewModel.Ext);
+            Assert.StartsWith("== FenbeTec.Views.FunctionView.SearchResultList", phone.Do("show"));
+            XElement[] entry = { XElement.Parse("<entry><id>7</id><rawentryname>a.txt</rawentryname><time>20260101120000</time></entry>") };
+            Assert.Equal("a.txt", new SearchViewModel().LoadDataFile(entry).Cast<SpaceListItem>().Single().FolderName);
+            Assert.Equal("a.txt", new SearchViewModel().LoadDataFolder(entry).Cast<SpaceListItem>().Single().FolderName);
+        }
     }
 }

@@ -176,7 +176,7 @@ namespace FenbeTec.Views.FunctionView
                 MessageBox.Show(_error.SearchServer(root.Element("status").Value));
             }
 
-            _inforelay.ApiCompleted -= new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(ir_ApiCompleted);
+            _searchserver.ApiCompleted -= new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(File_ApiCompleted);
 
             _Progress.HideProgress();
             ApplicationBar.IsVisible = true;
@@ -185,7 +185,7 @@ namespace FenbeTec.Views.FunctionView
         private void OpenFolder(String Folder)
         {
             Com.Webstorage.Api.InfoRelay _inforelay = new Com.Webstorage.Api.InfoRelay("https://" + _token.Inforelay);
-            _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(ir_ApiCompleted);
+            _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(ir_ApiFolderBrowseCompleted);
             _inforelay.FolderBrowse(_token.TokenString, _token.Id, Folder,1, (Application.Current as App).App_SettingFileSort, 1);
         }
 
@@ -470,6 +470,13 @@ namespace FenbeTec.Views.FunctionView
 
         private void Menu_DeleteCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                _inforelay.ApiCompleted -= new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_DeleteCompleted);
+                _Progress.HideProgress();
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement root = xdoc.Root;
 
@@ -543,7 +550,7 @@ namespace FenbeTec.Views.FunctionView
 
         private void SearchList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (SearchList.SelectedIndex == -1)
+            if (SearchList.SelectedIndex == -1 || !(e.AddedItems[0] is SpaceListItem))
                 return;
 
             var itemSelected = e.AddedItems[0] as SpaceListItem;
@@ -745,7 +752,7 @@ namespace FenbeTec.Views.FunctionView
 
         void po_UploadCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-            if (e.Result != null)
+            if (e.Error == null && e.Result != null)
             {
                 XDocument xdoc = XDocument.Parse(e.Result);
                 XElement root = xdoc.Root;
@@ -760,6 +767,12 @@ namespace FenbeTec.Views.FunctionView
                     _Progress.HideProgress();
                     MessageBox.Show(_error.WebRelayError(root.Element("status").Value));
                 }
+            }
+            else
+            {
+                ApplicationBar.IsVisible = true;
+                _Progress.HideProgress();
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
             }
 
             post.UploadCompleted -= new SimpleUpload.UploadCompletedHandler(po_UploadCompleted);
@@ -778,6 +791,11 @@ namespace FenbeTec.Views.FunctionView
             menu = (ContextMenu)sender;
             menu.IsOpen = true;
             mysycnitem = lbItem.DataContext as SpaceListItem;
+            if (mysycnitem == null)
+            {
+                menu.IsOpen = false;
+                return;
+            }
 
             MenuItem AddstarMI = menu.Items[0] as MenuItem;
             menu.IsOpen = true;
@@ -786,6 +804,7 @@ namespace FenbeTec.Views.FunctionView
             {
                 if (AddstarMI != null)
                 {
+                    AddstarMI.Click -= MenuAddStar_click;
                     AddstarMI.Click -= MenuRemoveStar_click;
                 }
                 AddstarMI.Header = Res.LocalizedStrings.getString("long_click_remove_star");
@@ -796,8 +815,9 @@ namespace FenbeTec.Views.FunctionView
                 if (AddstarMI != null)
                 {
                     AddstarMI.Click -= MenuAddStar_click;
+                    AddstarMI.Click -= MenuRemoveStar_click;
                 }
-
+                AddstarMI.Header = Res.LocalizedStrings.getString("long_click_add_star");
                 AddstarMI.Click += MenuAddStar_click;
             }
 

@@ -99,6 +99,7 @@ namespace FenbeTec.Views.FunctionView
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
             NavigationService.GoBack();
+            e.Cancel = true;
         }
 
         private void ir_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
@@ -141,6 +142,7 @@ namespace FenbeTec.Views.FunctionView
             {
                 MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
             }
+            _inforelay.ApiCompleted -= new BaseApi.ApiCompletedHandler(ir_ApiCompleted);
         }
 
         private string getSearchString()
@@ -218,6 +220,12 @@ namespace FenbeTec.Views.FunctionView
         }
         private void Menu_DeleteCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                _inforelay.ApiCompleted -= new BaseApi.ApiCompletedHandler(Menu_DeleteCompleted);
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                return;
+            }
             XDocument xml = XDocument.Parse(e.Result);
             XElement root = xml.Root;
 
@@ -303,7 +311,7 @@ namespace FenbeTec.Views.FunctionView
 
         private void SearchSavedList_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            if (SearchSavedList.SelectedIndex != -1)
+            if (SearchSavedList.SelectedIndex != -1 && (e.AddedItems[0] as SpaceListItem).FolderID != null)
             {
                 SpaceListItem chooseItem = e.AddedItems[0] as SpaceListItem;
                 Com.Webstorage.Api.Helper.Entity.SavedSearchEntity entity = new Com.Webstorage.Api.Helper.Entity.SavedSearchEntity(chooseItem.TypeStr);
