@@ -149,6 +149,27 @@ namespace FenbeTec.Tests
         }
 
         [Fact]
+        public void MySharesRenameDeleteRefreshAndBackKeepToTheSharedFolders()
+        {
+            Phone p = SignedIn();
+            p.Upload("", "other.txt");
+            p.Do("tap MySyncFolderTile", "appmenu 1", "input Docs", "hold MySycnPFolderList 0", "menu get share code", "back");
+            string docs = (string)Array.Find(Phone.Nodes(), n => (string)n.Attribute("name") == "Docs").Attribute("id");
+            p.Upload(docs, "a.txt");
+            p.Upload(docs, "c.txt");
+            p.Do("tap MySharesTile", "select SharedList 0");
+            string renamed = p.Do("hold SharedList 0", "menu rename", "input b");
+            Assert.Contains("0: [icon_txt.png] | b.txt |", renamed);
+            Assert.DoesNotContain("| Docs |", renamed);
+            Assert.Contains("0: [icon_txt.png] | c.txt |", p.Do("answer ok", "hold SharedList 0", "menu delete"));
+            p.Upload(docs, "d.txt");
+            Assert.Contains("1: [icon_txt.png] | d.txt |", p.Do("appbar 2"));
+            string back = p.Do("back");
+            Assert.Contains("0: [icon_folder.png] | Docs |", back);
+            Assert.DoesNotContain("other.txt", back);
+        }
+
+        [Fact]
         public void ItemActionsStarShareRenameAndDelete()
         {
             Phone p = SignedIn();

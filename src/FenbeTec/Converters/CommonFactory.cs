@@ -14,8 +14,8 @@ namespace FenbeTec
 {    
     public class CommonFactory
     {
-        private List<string> musictype = new List<string>() { "MP3", "WMV", "WAV" };
-        private List<string> vediotype = new List<string>() { "AVI", "MP4", "MPGE", "MPG", "M4V", "MOV", "MKV", "VOB", "VCD", "SVCD", "RM", "RMVB", "DIVX", "WMV", "3GP", "3GPP", "FLV" };
+        private List<string> musictype = new List<string>() { "MP3", "WAV" };
+        private List<string> vediotype = new List<string>() { "AVI", "MP4", "MPEG", "MPG", "M4V", "MOV", "MKV", "VOB", "VCD", "SVCD", "RM", "RMVB", "DIVX", "WMV", "3GP", "3GPP", "FLV" };
         private List<string> filetype = new List<string>() { "DOC", "DOCX", "TXT", "PPT", "PPTX", "PDF", "XLSX", "XLS", "XML" };
         private List<string> imagetype = new List<string>() { "JPG", "PNG", "JPEG" };
         private const long KB = 1024;

@@ -94,7 +94,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
 
         void ir_ApiCompleted(object sender, Com.Webstorage.Api.Http.DownloadStringCompletedEventArgs e)
         {
-          
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                this.ApplicationBar.IsVisible = true;
+                return;
+            }
             XDocument doc = XDocument.Parse(e.Result);
             XElement root = doc.Root;
             if (root.Element("status").Value == "0")

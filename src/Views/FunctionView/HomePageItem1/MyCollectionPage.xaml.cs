@@ -40,6 +40,11 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
 
         void ir_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                return;
+            }
             XElement root = XDocument.Parse(e.Result).Root;
             if (root.Element("status").Value == "0")
             {

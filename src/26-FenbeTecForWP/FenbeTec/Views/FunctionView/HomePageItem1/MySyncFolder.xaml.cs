@@ -39,7 +39,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         private bool gIsIndeterminate;
         private UcProgressBarFull _ProgressFull;
         List<String> musictype = new List<string> { "MP3", "WMV", "WAV" };
-        List<String> vediotype = new List<string> { "AVI", "MP4", "MPGE", "MPG", "M4V", "MOV", "MKV", "VOB", "VCD", "SVCD", "RM", "RMVB", "DIVX", "WMV", "3GP", "3GPP", "FLV" };
+        List<String> vediotype = new List<string> { "AVI", "MP4", "MPEG", "MPG", "M4V", "MOV", "MKV", "VOB", "VCD", "SVCD", "RM", "RMVB", "DIVX", "WMV", "3GP", "3GPP", "FLV" };
         List<String> filetype = new List<string> { "DOC", "DOCX", "TXT", "PPT", "PPTX", "PDF", "XLSX","XLS","XML" };
         List<String> imagetype = new List<string> { "JPG", "PNG", "JPEG" };
         String renameext = "";
@@ -199,7 +199,8 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                 {
                     MessageBox.Show(_error.InfoRelayError(doc.Element("status").Value.ToString()));
                 }
-
+                _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(Menu_ApiCompleted);
+                _Progress.HideProgress();
 
             }
             catch (ArgumentNullException)
@@ -303,15 +304,15 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             {
                 MessageBox.Show(_error.InfoRelayError(doc.Element("status").Value.ToString()));
             }
-            _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(NewFileFolder_ApiCompleted);
+            _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(RenameFileFolder_ApiCompleted);
             _Progress.HideProgress();
         }
         protected void MenuDelete_click(object sender, RoutedEventArgs e)
         {
             MessageBoxResult dialogResult = MessageBox.Show(LocalizedStrings.getString("long_click_delete") + "\n" + string.Format(LocalizedStrings.getString("dialog_delete_confirm"), mysycnitem.FolderName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
-            _Progress.ShowProgress("", 150, 5);
             if (dialogResult == MessageBoxResult.OK)
             {
+                _Progress.ShowProgress("", 150, 5);
                 if (!mysycnitem.IsFolder)
                 {
                     _inforelay.FileRemove(_token.TokenString, _token.Id, mysycnitem.FolderID);
@@ -499,6 +500,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         {
             if (e.Result == null)
             {
+                ChoosePhoto.Dispose();
                 return;
             }
             else
@@ -572,6 +574,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             }
             this.ApplicationBar.IsVisible = true;
             _ProgressFull.HideProgress();
+            ChoosePhoto.Dispose();
         }
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
@@ -580,7 +583,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                 menu.IsOpen = false;
                 e.Cancel = true;
             }
-            else if (messagePrompt != null)
+            else if (messagePrompt != null && messagePrompt.IsOpen)
             {
                 if (messagePrompt.IsOpen)
                 {
@@ -724,7 +727,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                     {
                         MessageBox.Show(_error.InfoRelayError(doc.Element("status").Value.ToString()));
                     }
-                    _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(ir_ApiCompleted);
+                    _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(Offset_ir_ApiCompleted);
                     _Progress.HideProgress();
                     count = false;
 
@@ -742,6 +745,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
 
         private void info_Help(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                this.ApplicationBar.IsVisible = true;
+                return;
+            }
             XDocument result = XDocument.Parse(e.Result);
             XElement doc = result.Root;
 
@@ -790,7 +800,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         }
         private void ir_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(ir_ApiCompleted);
+                _Progress.HideProgress();
+                return;
+            }
             try
             {
 

@@ -152,6 +152,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
 
         void irFolderBrowse_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                this.ApplicationBar.IsVisible = true;
+                this._Progress.HideProgress();
+                this._inforelay.ApiCompleted -= this.irFolderBrowse_ApiCompleted;
+                return;
+            }
             XDocument xDoc = XDocument.Parse(e.Result);
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
@@ -167,7 +175,10 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
                 if (fileitems.Count() != 0)
                 {
                     SharedList.ItemsSource = getfolder.FolderBrowseLoadData(fileitems);
-                    _pagetitle.ParentFolderID = root.Element("parentfolder").Element("id").Value;
+                    if (root.Element("parentfolder") != null)
+                    {
+                        _pagetitle.ParentFolderID = root.Element("parentfolder").Element("id").Value;
+                    }
                     _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
                 }
                 else
@@ -177,7 +188,10 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
                     {
                         FolderName = FenbeTec.Res.LocalizedStrings.getString("fool_proof_folder_empty"),
                     });
-                    _pagetitle.ParentFolderID = root.Element("parentfolder").Element("id").Value;
+                    if (root.Element("parentfolder") != null)
+                    {
+                        _pagetitle.ParentFolderID = root.Element("parentfolder").Element("id").Value;
+                    }
                     SharedList.ItemsSource = SpaceItems;
                     _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
                 }
@@ -198,6 +212,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         //VIEW
         void ir_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                this.ApplicationBar.IsVisible = true;
+                this._Progress.HideProgress();
+                this._inforelay.ApiCompleted -= this.ir_ApiCompleted;
+                return;
+            }
             XDocument xDoc = XDocument.Parse(e.Result);
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
@@ -323,9 +345,9 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             MessageBoxResult result = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("long_click_delete") + "\n" +
                                                      string.Format(FenbeTec.Res.LocalizedStrings.getString("dialog_delete_confirm"), mysycnitem.FolderName),
                 "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
-            _Progress.ShowProgress("", 150, 5);
             if (result == MessageBoxResult.OK)
             {
+                _Progress.ShowProgress("", 150, 5);
                 if (!mysycnitem.IsFolder)
                 {
                     _inforelay.FileRemove(_token.TokenString, _token.Id, mysycnitem.FolderID);
@@ -393,7 +415,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
             {
-                OpenFolder(_pagetitle.NowFolderID);
+                if (_pagetitle.NowFolderID == _pagetitle.OriginalFolderID)
+                {
+                    OpenFolder(_pagetitle.NowFolderID);
+                }
+                else
+                {
+                    OpenFolderBrowse(_pagetitle.NowFolderID);
+                }
             }
             else
             {
@@ -409,7 +438,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
             {
-                OpenFolder(_pagetitle.NowFolderID);
+                if (_pagetitle.NowFolderID == _pagetitle.OriginalFolderID)
+                {
+                    OpenFolder(_pagetitle.NowFolderID);
+                }
+                else
+                {
+                    OpenFolderBrowse(_pagetitle.NowFolderID);
+                }
             }
             else
             {
@@ -512,9 +548,9 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
                 _Progress.ShowProgress("", 30, 5);
                 if (_pagetitle.PageTitlestack.Count() != 0)
                 {
-                    if (_pagetitle.NowFolderID == _pagetitle.OriginalFolderID)
+                    if (_pagetitle.PageTitlestack.Count() == 1)
                     {
-                        OpenFolder(_pagetitle.ParentFolderID);
+                        OpenFolder(_pagetitle.OriginalFolderID);
                     }
                     else
                     {
@@ -559,7 +595,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         protected void appbntrefresh_click(object sender, EventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            OpenFolder(_pagetitle.NowFolderID);
+            if (_pagetitle.NowFolderID == _pagetitle.OriginalFolderID)
+            {
+                OpenFolder(_pagetitle.NowFolderID);
+            }
+            else
+            {
+                OpenFolderBrowse(_pagetitle.NowFolderID);
+            }
         }
         protected void appbntresearch_click(object sender, EventArgs e)
         {
