@@ -113,12 +113,54 @@ namespace FenbeTec.Tests
         }
 
         [Fact]
+        public void StarredEmptyRowsSaySoAndATapOnThemDoesNothing()
+        {
+            Phone p = SignedIn();
+            Assert.DoesNotContain("[Exception]", Printed(p, "tap StarTile", "select StarredList 0"));
+            p.Do("back", "tap MySyncFolderTile", "appmenu 1", "input Empty", "hold MySycnPFolderList 0", "menu 0", "back", "tap StarTile");
+            Assert.Contains("0: " + Empty, p.Do("select StarredList 0"));
+            Assert.DoesNotContain("[Exception]", Printed(p, "select StarredList 0"));
+        }
+
+        [Fact]
+        public void StarredFolderStaysOpenOnRefreshAndRenameAndBackReturnsToTheStarredList()
+        {
+            Phone p = SignedIn();
+            p.Upload("", "z.txt");
+            p.Do("tap MySyncFolderTile", "appmenu 1", "input Docs", "hold MySycnPFolderList 0", "menu 0", "back");
+            p.Upload(Array.Find(Phone.Nodes(), n => (string)n.Attribute("name") == "Docs").Attribute("id").Value, "a.txt");
+            p.Do("tap StarTile", "select StarredList 0");
+            Assert.Contains("0: a.txt", p.Do("appbar 1"));
+            Assert.Contains("0: b.txt", p.Do("hold StarredList 0", "menu rename", "input b"));
+            string back = p.Do("back").Replace("\r", "");
+            Assert.Contains("\nStarred\n", back);
+            Assert.Contains("0: Docs\n", back);
+            Assert.DoesNotContain("z.txt", back);
+            Assert.StartsWith("== FenbeTec.Views.Home", p.Do("back"));
+        }
+
+        [Fact]
         public void RecentChangesGroupsNewFilesUnderToday()
         {
             Phone p = SignedIn();
             p.Upload("", "fresh.txt");
             string list = p.Do("tap RecentChangesTile").Replace("\r", "");
             Assert.Contains("-- Today\n  0: fresh.txt", list);
+        }
+
+        [Fact]
+        public void MusicKeepsEveryTrackAndItsKindsOnRefresh()
+        {
+            Phone p = SignedIn();
+            string song = p.Upload("", "song.mp3"), tune = p.Upload("", "tune.aac");
+            p.Upload("", "clip.wmv");
+            p.Do("tap MusicTile");
+            string tracks = string.Join(" ", ((App)System.Windows.Application.Current).App_MusicAndPhotoList.ConvertAll(t => t.Source.ToString()));
+            Assert.Contains("fi=" + song + "&", tracks);
+            Assert.Contains("fi=" + tune + "&", tracks);
+            string list = p.Do("appbar 1");
+            Assert.Contains("tune.aac", list);
+            Assert.DoesNotContain("clip.wmv", list);
         }
 
         [Fact]

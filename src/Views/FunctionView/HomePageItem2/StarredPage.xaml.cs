@@ -107,6 +107,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
         private void ir_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                ApplicationBar.IsVisible = true;
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= ir_ApiCompleted;
+                return;
+            }
             XDocument document = XDocument.Parse(e.Result);
             XElement file = document.Root;
 
@@ -129,8 +137,8 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                 }
                 else                                    //如果檔案總管沒有資料夾
                 {
-                    List<SpaceListItem> statusContent = new List<SpaceListItem>();
-                    statusContent.Add(new SpaceListItem { FolderName = LocalizedStrings.getString("fool_proof_folder_empty") });
+                    List<StarredItem> statusContent = new List<StarredItem>();
+                    statusContent.Add(new StarredItem { FileName = LocalizedStrings.getString("fool_proof_folder_empty") });
                     StarredList.ItemsSource = statusContent;
 
                     _pagetitle.ParentFolderID = file.Element("parentfolder").Element("id").Value;
@@ -246,6 +254,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
         private void Menu_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= Menu_ApiCompleted;
+                return;
+            }
             XDocument document = XDocument.Parse(e.Result);
             XElement file = document.Root;
 
@@ -266,6 +281,9 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                 {
                     case "2":
                         MessageBox.Show(LocalizedStrings.getString("Login_AuthIdFail"));
+                        break;
+                    default:
+                        MessageBox.Show(_error.InfoRelayError(file.Element("status").Value));
                         break;
                 }     
             }
@@ -290,6 +308,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
         private void Menu_ShareCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= Menu_ShareCompleted;
+                return;
+            }
             XDocument document = XDocument.Parse(e.Result);
             XElement file = document.Root;
 
@@ -303,6 +328,9 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                 {
                     case "2":
                         MessageBox.Show(LocalizedStrings.getString("Login_AuthIdFail"));
+                        break;
+                    default:
+                        MessageBox.Show(_error.InfoRelayError(file.Element("status").Value));
                         break;
                 }
             }
@@ -365,6 +393,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
         private void RenameFileFolder_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= RenameFileFolder_ApiCompleted;
+                return;
+            }
             XDocument document = XDocument.Parse(e.Result);
             XElement file = document.Root;
 
@@ -384,10 +419,9 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
         {
             MessageBoxResult Result = MessageBox.Show(LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(LocalizedStrings.getString("dialog_delete_confirm"), this.mysycnitem.FileName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
 
-            _Progress.ShowProgress("", 150, 5);
-
             if (Result == MessageBoxResult.OK)
             {
+                _Progress.ShowProgress("", 150, 5);
                 if (!mysycnitem.IsFolder)
                 {
                     _inforelay.FileRemove(_token.TokenString, _token.Id, mysycnitem.FileID);
@@ -403,6 +437,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
         private void Menu_DeleteCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= Menu_DeleteCompleted;
+                return;
+            }
             XDocument document = XDocument.Parse(e.Result);
             XElement file = document.Root;
 
@@ -434,6 +475,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
         private void Menu_SharecodeCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= Menu_SharecodeCompleted;
+                return;
+            }
             XDocument document = XDocument.Parse(e.Result);
             XElement file = document.Root;
 
@@ -478,6 +526,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
         IEnumerable _Enumerable;
         private void SSFolder_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)         //資料夾部分
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                ApplicationBar.IsVisible = true;
+                _Progress.HideProgress();
+                return;
+            }
             XDocument document = XDocument.Parse(e.Result);
             XElement file = document.Root;
 
@@ -500,6 +555,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
         private void SSFile_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)         //檔案資料部分
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                ApplicationBar.IsVisible = true;
+                _Progress.HideProgress();
+                _searchserver.ApiCompleted -= SSFile_ApiCompleted;
+                return;
+            }
             XDocument document = XDocument.Parse(e.Result);
             XElement file = document.Root;
 
@@ -523,7 +586,10 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                 else                                    //如果檔案總管沒有資料夾
                 {
                     if(folderCount != 0)
+                    {
                         StarredList.ItemsSource = _Enumerable;
+                        _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                    }
                     else
                     {
                         List<StarredItem> statusContent = new List<StarredItem>();
@@ -547,11 +613,17 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
         #region Function
 
-        private void OpenFolder(String Folder)
+        private void OpenFolder(String Folder)                  //"0"為星號清單，其他為資料夾ID
         {
+            if (Folder != "" && Folder != "0")
+            {
+                OpenFolderBrowse(Folder);
+                return;
+            }
             _searchserver = new SearchServer("https://" + _token.Searchserver);
             _searchserver.ApiCompleted += SSFolder_ApiCompleted;
             _searchserver.starQuery(_token.TokenString, _token.Id, "20", "0", FullTextSqlQueryStarRequest.KIND.FOLDER);
+            _NowFolderRoot = Folder;
         }
 
         private void OpenFile(String FileID)
@@ -580,9 +652,9 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
             if (_pagetitle.PageTitlestack.Count() != 0)                             //判斷是不是只有兩層，中間沒有隔資料夾，開啟上一層
             {
-                if (_pagetitle.ParentFolderID == "")
+                if (_pagetitle.PageTitlestack.Count() == 1)
                 {
-                    OpenFolder(_ParentFolder);
+                    OpenFolder("0");
                 }
                 else
                     OpenFolderBrowse(_ParentFolder);
@@ -606,6 +678,11 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                 return;
 
             StarredItem _setLoginData = e.AddedItems[0] as StarredItem;
+            if (_setLoginData.TypeStr == null)                                          //空清單的提示列
+            {
+                StarredList.SelectedIndex = -1;
+                return;
+            }
             _NowFolderRootName = _setLoginData.FileName;
 
             if (_setLoginData.TypeStr.ToUpper().Equals("FOLDER"))
@@ -697,6 +774,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                 if (menuitemStar != null)
                 {
                     menuitemStar.Click -= MenuRemoveStar_click;
+                    menuitemStar.Click -= MenuAddStar_click;
                 }
                 menuitemStar.Header = LocalizedStrings.getString("long_click_remove_star");
                 menuitemStar.Click += MenuRemoveStar_click;
@@ -706,7 +784,9 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                 if (menuitemStar != null)
                 {
                     menuitemStar.Click -= MenuAddStar_click;
+                    menuitemStar.Click -= MenuRemoveStar_click;
                 }
+                menuitemStar.Header = LocalizedStrings.getString("long_click_add_star");
                 menuitemStar.Click += MenuAddStar_click;
             }
 

@@ -158,6 +158,14 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
         private void ir_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
             
+            if (e.Error != null)
+            {
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                ApplicationBar.IsVisible = true;
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new BaseApi.ApiCompletedHandler(ir_ApiCompleted);
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement xroot = xdoc.Root;
             if (xroot.Element("status").Value == "0")
@@ -195,6 +203,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
 
         private void NewFileFolder_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new BaseApi.ApiCompletedHandler(NewFileFolder_ApiCompleted);
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement xroot = xdoc.Root;
             if (xroot.Element("status").Value == "0")
@@ -240,6 +255,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
         /// <param name="e"></param>
         private void Menu_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new BaseApi.ApiCompletedHandler(Menu_ApiCompleted);
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement xroot = xdoc.Root;
             if (xroot.Element("status").Value == "0")
@@ -269,6 +291,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
 
         private void Menu_ShareCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new BaseApi.ApiCompletedHandler(Menu_ShareCompleted);
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement xroot = xdoc.Root;
             if (xroot.Element("status").Value == "0")
@@ -298,6 +327,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
                 if (mi != null)
                 {
                     mi.Click -= new RoutedEventHandler(MenuRemoveStar_click);
+                    mi.Click -= new RoutedEventHandler(MenuAddStar_click);
                 }
                 mi.Header = Res.LocalizedStrings.getString("long_click_remove_star");
                 mi.Click += new RoutedEventHandler(MenuRemoveStar_click); 
@@ -306,7 +336,9 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
                 if (mi != null)
                 {
                     mi.Click -= new RoutedEventHandler(MenuAddStar_click);
+                    mi.Click -= new RoutedEventHandler(MenuRemoveStar_click);
                 }
+                mi.Header = Res.LocalizedStrings.getString("long_click_add_star");
                 mi.Click += new RoutedEventHandler(MenuAddStar_click);
             }
         }
@@ -363,6 +395,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
 
         private void RenameFileFolder_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new BaseApi.ApiCompletedHandler(RenameFileFolder_ApiCompleted);
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement xroot = xdoc.Root;
             if (xroot.Element("status").Value == "0")
@@ -392,9 +431,9 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
                     MessageBox.Show(Res.LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(Res.LocalizedStrings.getString("dialog_delete_confirm"), _recentitem.FileName),
                     "BRIVERIA WebStorage",
                     MessageBoxButton.OKCancel);
-            _Progress.ShowProgress("", 150, 5);
             if (result == MessageBoxResult.OK)
             {
+                _Progress.ShowProgress("", 150, 5);
                 _inforelay.FolderRemove(_token.TokenString, _token.Id, _recentitem.FileID);
                 _inforelay.ApiCompleted += new BaseApi.ApiCompletedHandler(Menu_DeleteCompleted);
             }
@@ -402,6 +441,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
 
         private void Menu_DeleteCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new BaseApi.ApiCompletedHandler(Menu_DeleteCompleted);
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement xroot = xdoc.Root;
             if (xroot.Element("status").Value == "0")
@@ -431,6 +477,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
 
         private void Menu_SharecodeCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new BaseApi.ApiCompletedHandler(Menu_SharecodeCompleted);
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement xroot = xdoc.Root;
             if (xroot.Element("status").Value == "0")
@@ -462,6 +515,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
         #region 打開檔案
         private void OpenFolder(string Folder)
         {
+            _inforelay.ApiCompleted -= new BaseApi.ApiCompletedHandler(ir_ApiCompleted);
             _inforelay.ApiCompleted += new BaseApi.ApiCompletedHandler(ir_ApiCompleted);
             _inforelay.GetLatestChangeFiles(_token.TokenString, _token.Id, "20", "0,-3,-5", "1");
             _NowFolderRoot = Folder;
@@ -473,7 +527,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
         {
            
 
-            var tile = ShellTile.ActiveTiles.FirstOrDefault(t => t.NavigationUri.ToString().Equals("/ExpensesView/ExpensesNew.xaml"));
+            var tile = ShellTile.ActiveTiles.FirstOrDefault(t => t.NavigationUri.ToString().Equals("/Views/FunctionView/HomePageItem3/RecentFile.xaml"));
             var firsttile = ShellTile.ActiveTiles.First();
             if (tile == null)
             {
@@ -489,7 +543,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
                     };
                     firsttile.Update(tileData);
                     ShellTile.Create(
-                    new Uri("/Views/HomePageItem3/RecentFile.xaml", UriKind.Relative),
+                    new Uri("/Views/FunctionView/HomePageItem3/RecentFile.xaml", UriKind.Relative),
                     tileData);
                 }
                   

@@ -99,6 +99,14 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         {
             try
             {
+                if (e.Error != null)
+                {
+                    MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                    this.ApplicationBar.IsVisible = true;
+                    _Progress.HideProgress();
+                    _SearchServer.ApiCompleted -= ir_ApiCompleted;
+                    return;
+                }
                 XDocument xml = XDocument.Parse(e.Result);
                 var root = xml.Root;
                 if (root.Element("status").Value == "0")
@@ -160,7 +168,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
                 if (!gIsIndeterminate)
                 {
                     int gVal;
-                    for (gVal = 0; gVal < 100; gVal++)
+                    for (gVal = 0; gVal < 100 && !_BackWorker.CancellationPending; gVal++)
                     {
                         gVal = gVal + 10;
                         _BackWorker.ReportProgress(gVal);
@@ -188,9 +196,9 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
                     StandardTileData NewTileData = new StandardTileData
                     {
                         Title = "First" + " " + "Expenses",
-                        BackgroundImage = new Uri(_TileUri),
+                        BackgroundImage = new Uri(_TileUri, UriKind.RelativeOrAbsolute),
                         BackTitle = "MoneyRescue",
-                        BackBackgroundImage = new Uri(_TileUri)
+                        BackBackgroundImage = new Uri(_TileUri, UriKind.RelativeOrAbsolute)
                     };
                     _data = NewTileData;
                     m.Update(_data);
@@ -272,6 +280,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
 
         private void RenameFileFolder_ApiCompleted(object sender, Com.Webstorage.Api.Http.DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= RenameFileFolder_ApiCompleted;
+                return;
+            }
             XDocument xml = XDocument.Parse(e.Result);
             var root = xml.Root;
             if (root.Element("status").Value == "0")
@@ -300,14 +315,21 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
             if (mysycnitem.MarkID == "1")
             {
                 if (_t != null)
+                {
                     _t.Click -= MenuRemoveStar_click;
+                    _t.Click -= MenuAddStar_click;
+                }
                 _t.Header = LocalizedStrings.getString("long_click_remove_star");
                 _t.Click += MenuRemoveStar_click;
             }
             else
             {
                 if (_t != null)
+                {
                     _t.Click -= MenuAddStar_click;
+                    _t.Click -= MenuRemoveStar_click;
+                }
+                _t.Header = LocalizedStrings.getString("long_click_add_star");
                 _t.Click += MenuAddStar_click;
             }
         }
@@ -331,6 +353,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
 
         private void Menu_ApiCompleted(object sender, Com.Webstorage.Api.Http.DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= Menu_ApiCompleted;
+                return;
+            }
             XDocument xml = XDocument.Parse(e.Result);
             var root = xml.Root;
             if (root.Element("status").Value == "0")

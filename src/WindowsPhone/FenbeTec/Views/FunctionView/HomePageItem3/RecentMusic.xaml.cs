@@ -142,6 +142,14 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
 
         private void ir_ApiCompleted(object sender, Api.Http.DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                ApplicationBar.IsVisible = true;
+                _Progress.HideProgress();
+                _searchserver.ApiCompleted -= new Api.BaseApi.ApiCompletedHandler(ir_ApiCompleted);
+                return;
+            }
             //response
             XDocument document = XDocument.Parse(e.Result);
             var rootElement = document.Root;
@@ -152,24 +160,22 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
                 IEnumerable groupedByCustomList = _rexentmusic.LoadData(entryList);
                 //微軟後台播放音樂存成List
                 AudioTrack track = new AudioTrack();
+                List<AudioTrack> tracks = new List<AudioTrack>();
                 foreach (Group<RecentItem> item in groupedByCustomList)
                 {
                     List<RecentItem> myMusicAndPhotoList = item.Items as List<RecentItem>;
-                    List<AudioTrack> tracks = new List<AudioTrack>();
                     String DownloadFilePath = "";
                     foreach (RecentItem c in myMusicAndPhotoList)
                     {
                         //接完整路徑及檔名
                         DownloadFilePath = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=YOUR_SERVICE_ID&fi=" + c.FileID + "&pv=1";
-                        tracks = new List<AudioTrack>()
-                        {               new AudioTrack(
+                        tracks.Add(     new AudioTrack(
                                         new Uri(DownloadFilePath),                    /* Source */
                                         "Ringtone 1",                          /* Title */
                                         "Windows Phone",             /* Artist */
                                         "Windows Phone Ringtones",   /* Album */
                                         new Uri("shared/media/Ring01.jpg", UriKind.Relative) /* Album art */
-                                        )
-                                    };
+                                        ));
                     }
                     (App.Current as App).App_MusicAndPhotoList = tracks;
                       
@@ -193,6 +199,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         //建立資料夾完成後
         private void NewFileFolder_ApiCompleted(object sender, Api.Http.DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new Api.BaseApi.ApiCompletedHandler(NewFileFolder_ApiCompleted);
+                return;
+            }
 
             XDocument document = XDocument.Parse(e.Result);
             var rootElement = document.Root;
@@ -230,6 +243,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         //標星取消星星完成後
         private void Menu_ApiCompleted(object sender, Api.Http.DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new Api.BaseApi.ApiCompletedHandler(Menu_ApiCompleted);
+                return;
+            }
 
             XDocument document = XDocument.Parse(e.Result);
             var rootElement = document.Root;
@@ -260,6 +280,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         //分享檔案
         private void Menu_ShareCompleted(object sender, Api.Http.DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new Api.BaseApi.ApiCompletedHandler(Menu_ShareCompleted);
+                return;
+            }
 
             XDocument document = XDocument.Parse(e.Result);
             var rootElement = document.Root;
@@ -286,6 +313,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
                 if (_Star != null)
                 {
                     _Star.Click -= MenuRemoveStar_click;
+                    _Star.Click -= MenuAddStar_click;
                 }
                 _Star.Header = FenbeTec.Res.LocalizedStrings.getString("long_click_remove_star");                                       
                 _Star.Click += MenuRemoveStar_click;
@@ -294,7 +322,9 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
                 if (_Star != null)
                 {
                     _Star.Click -= MenuAddStar_click;
+                    _Star.Click -= MenuRemoveStar_click;
                 }
+                _Star.Header = FenbeTec.Res.LocalizedStrings.getString("long_click_add_star");
                 _Star.Click += MenuAddStar_click;
             }	
         }
@@ -352,6 +382,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         //更改檔案完成後
         private void RenameFileFolder_ApiCompleted(object sender, Api.Http.DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new Api.BaseApi.ApiCompletedHandler(RenameFileFolder_ApiCompleted);
+                return;
+            }
 
             XDocument document = XDocument.Parse(e.Result);
             var rootElement = document.Root;
@@ -372,9 +409,9 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         {
             
             MessageBoxResult w = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(FenbeTec.Res.LocalizedStrings.getString("dialog_delete_confirm"), _recentitem.FileName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
-            _Progress.ShowProgress("", 150, 5);
             if (w == MessageBoxResult.OK)
             {
+            _Progress.ShowProgress("", 150, 5);
             _inforelay.FolderRemove(_token.TokenString, _token.Id, _recentitem.FileID);
             _inforelay.ApiCompleted += new Api.BaseApi.ApiCompletedHandler(Menu_DeleteCompleted);
             }
@@ -383,6 +420,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         //刪除檔案完成後
         private void Menu_DeleteCompleted(object sender, Api.Http.DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new Api.BaseApi.ApiCompletedHandler(Menu_DeleteCompleted);
+                return;
+            }
 
             XDocument document = XDocument.Parse(e.Result);
             var rootElement = document.Root;
@@ -409,6 +453,13 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         //取得分享代碼完成後
         private void Menu_SharecodeCompleted(object sender, Api.Http.DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new Api.BaseApi.ApiCompletedHandler(Menu_SharecodeCompleted);
+                return;
+            }
 
             XDocument document = XDocument.Parse(e.Result);
             var rootElement = document.Root;
@@ -429,7 +480,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         private void Pin_Click(object sender, EventArgs e)
         {
 
-            var AccountsTile = ShellTile.ActiveTiles.FirstOrDefault(t => t.NavigationUri.ToString().Equals("/ExpensesView/ExpensesNew.xaml"));
+            var AccountsTile = ShellTile.ActiveTiles.FirstOrDefault(t => t.NavigationUri.ToString().Equals("/Views/FunctionView/HomePageItem3/RecentFile.xaml"));
             ShellTile WebStorageTile = ShellTile.ActiveTiles.First();
             var tileData = new StandardTileData
             {
@@ -445,7 +496,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
                 if (WebStorageTile != null)
                 {
                     WebStorageTile.Update(tileData);
-                    ShellTile.Create(new Uri("/Views/HomePageItem3/RecentFile.xaml", UriKind.Relative), tileData);
+                    ShellTile.Create(new Uri("/Views/FunctionView/HomePageItem3/RecentFile.xaml", UriKind.Relative), tileData);
                 }
             }
             else
@@ -500,6 +551,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         private void OpenFolder(String Folder)
         {
            
+            _searchserver.ApiCompleted -= new Api.BaseApi.ApiCompletedHandler(ir_ApiCompleted);
             _searchserver.ApiCompleted += new Api.BaseApi.ApiCompletedHandler(ir_ApiCompleted);
             String type = "";
             foreach (string tp in musictype) {
@@ -507,7 +559,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
             }
             
 
-            _searchserver.sqlQuery(_token.TokenString, _token.Id, "", "20", "0", FullTextSqlQueryRequest.KIND.FILE,type);
+            _searchserver.sqlQuery(_token.TokenString, _token.Id, "", "20", "0", FullTextSqlQueryRequest.KIND.FILE,TP_MUSIC);
             _NowFolderRoot = Folder;
         }
 
