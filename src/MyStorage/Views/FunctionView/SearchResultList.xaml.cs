@@ -109,6 +109,13 @@ namespace FenbeTec.Views.FunctionView
 
         private void ir_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                _Progress.HideProgress();
+                ApplicationBar.IsVisible = true;
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                return;
+            }
             _list.Clear();
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement root = xdoc.Root;
@@ -152,6 +159,14 @@ namespace FenbeTec.Views.FunctionView
 
         private void File_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                _searchserver.ApiCompleted -= new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(File_ApiCompleted);
+                _Progress.HideProgress();
+                ApplicationBar.IsVisible = true;
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement root = xdoc.Root;
 
@@ -201,6 +216,13 @@ namespace FenbeTec.Views.FunctionView
 
         private void ir_ApiFolderBrowseCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                _Progress.HideProgress();
+                ApplicationBar.IsVisible = true;
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement root = xdoc.Root;
 
@@ -282,6 +304,13 @@ namespace FenbeTec.Views.FunctionView
 
         void Menu_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                _inforelay.ApiCompleted -= new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_ApiCompleted);
+                _Progress.HideProgress();
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement root = xdoc.Root;
 
@@ -336,6 +365,13 @@ namespace FenbeTec.Views.FunctionView
 
         void Menu_ShareCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                _inforelay.ApiCompleted -= new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_ShareCompleted);
+                _Progress.HideProgress();
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement root = xdoc.Root;
 
@@ -407,6 +443,13 @@ namespace FenbeTec.Views.FunctionView
 
         private void RenameFileFolder_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                _inforelay.ApiCompleted -= new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(RenameFileFolder_ApiCompleted);
+                _Progress.HideProgress();
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement root = xdoc.Root;
 
@@ -526,6 +569,13 @@ namespace FenbeTec.Views.FunctionView
 
         private void Menu_SharecodeCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                _inforelay.ApiCompleted -= new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_SharecodeCompleted);
+                _Progress.HideProgress();
+                MessageBox.Show(Res.LocalizedStrings.getString("boxmsg_na_server"));
+                return;
+            }
             XDocument xdoc = XDocument.Parse(e.Result);
             XElement root = xdoc.Root;
 
