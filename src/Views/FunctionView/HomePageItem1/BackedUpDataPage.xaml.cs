@@ -299,6 +299,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         //新增標記與移除標記時api the complete function
         private void Menu_ApiCompleted(object sender, Com.Webstorage.Api.Http.DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_ApiCompleted);
+                return;
+            }
             XDocument doc = XDocument.Parse(e.Result);
             XElement root = doc.Root;
             if (root.Element("status").Value == "0")
@@ -331,6 +338,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         //contextmenu的分享功能的complete function
         private void Menu_ShareCompleted(object sender, Com.Webstorage.Api.Http.DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_ShareCompleted);
+                return;
+            }
             XDocument doc = XDocument.Parse(e.Result);
             XElement root = doc.Root;
             if (root.Element("status").Value == "0")
@@ -361,6 +375,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         //contextmenu的取得分享代碼，會彈出訊息視窗的complete function
         private void Menu_SharecodeCompleted(object sender, Com.Webstorage.Api.Http.DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_SharecodeCompleted);
+                return;
+            }
             XDocument doc = XDocument.Parse(e.Result);
             XElement root = doc.Root;
             if (root.Element("status").Value == "0")

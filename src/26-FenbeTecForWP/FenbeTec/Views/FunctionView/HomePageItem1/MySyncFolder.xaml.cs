@@ -225,6 +225,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         }
         private void Menu_ShareCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(Menu_ShareCompleted);
+                return;
+            }
             XDocument result = XDocument.Parse(e.Result);
             XElement doc = result.Root;
             if (doc.Element("status").Value.ToString() == "0")
@@ -294,6 +301,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         }
         private void RenameFileFolder_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(RenameFileFolder_ApiCompleted);
+                _Progress.HideProgress();
+                return;
+            }
             XDocument result = XDocument.Parse(e.Result);
             XElement doc = result.Root;
             if (doc.Element("status").Value.ToString() == "0")
@@ -327,6 +341,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         }
         private void Menu_DeleteCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(Menu_DeleteCompleted);
+                return;
+            }
             XDocument result = XDocument.Parse(e.Result);
             XElement doc = result.Root;
             if (doc.Element("status").Value.ToString() == "0")
@@ -357,6 +378,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         }
         private void Menu_SharecodeCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(Menu_SharecodeCompleted);
+                return;
+            }
             XDocument result = XDocument.Parse(e.Result);
             XElement doc = result.Root;
             if (doc.Element("status").Value.ToString() == "0")
@@ -461,6 +489,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         }
         private void NewFileFolder_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(NewFileFolder_ApiCompleted);
+                _Progress.HideProgress();
+                return;
+            }
             XDocument result = XDocument.Parse(e.Result);
             XElement doc = result.Root;
             if (doc.Element("status").Value.ToString() == "0")

@@ -319,6 +319,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
 
         private void Menu_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= Menu_ApiCompleted;
+                return;
+            }
             XDocument xDoc = XDocument.Parse(e.Result);
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
@@ -411,6 +418,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         }
         private void RenameFileFolder_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _inforelay.ApiCompleted -= RenameFileFolder_ApiCompleted;
+                _Progress.HideProgress();
+                return;
+            }
             XDocument xDoc = XDocument.Parse(e.Result);
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
@@ -434,6 +448,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
 
         private void Menu_DeleteCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= Menu_DeleteCompleted;
+                return;
+            }
             XDocument xDoc = XDocument.Parse(e.Result);
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
@@ -471,6 +492,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
 
         private void Menu_ShareCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(Menu_ShareCompleted);
+                return;
+            }
             XDocument xDoc = XDocument.Parse(e.Result);
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
@@ -501,6 +529,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
 
         private void Menu_SharecodeCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(Menu_SharecodeCompleted);
+                return;
+            }
             XDocument xDoc = XDocument.Parse(e.Result);
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
@@ -521,6 +556,12 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         }
         private void MenuUnshare_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _inforelay.ApiCompleted -= MenuUnshare_ApiCompleted;
+                return;
+            }
             XDocument xDoc = XDocument.Parse(e.Result);
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
@@ -573,6 +614,12 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         #region GetBasicHelp
         private void info_Help(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                return;
+            }
             XDocument xDoc = XDocument.Parse(e.Result);
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
