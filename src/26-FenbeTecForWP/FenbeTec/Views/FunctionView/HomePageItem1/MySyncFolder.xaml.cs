@@ -186,6 +186,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         }
         private void Menu_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(LocalizedStrings.getString("boxmsg_na_server"));
+                _Progress.HideProgress();
+                _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(Menu_ApiCompleted);
+                return;
+            }
             try
             {
                 XDocument result = XDocument.Parse(e.Result);
