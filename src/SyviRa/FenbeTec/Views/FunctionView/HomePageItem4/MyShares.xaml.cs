@@ -137,6 +137,11 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         #region INFORELAY FOLDER_BROWSE LOAD DATA
         private void OpenFolder(string Folder)
         {
+            if (Folder != _pagetitle.OriginalFolderID)
+            {
+                OpenFolderBrowse(Folder);
+                return;
+            }
             _inforelay = new InfoRelay(("https://" + _token.Inforelay));
             _inforelay.ApiCompleted += this.ir_ApiCompleted;
             _inforelay.FolderGetSharedFolderList(_token.TokenString, _token.Id);
@@ -429,14 +434,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
             {
-                if (_pagetitle.NowFolderID == _pagetitle.OriginalFolderID)
-                {
-                    OpenFolder(_pagetitle.NowFolderID);
-                }
-                else
-                {
-                    OpenFolderBrowse(_pagetitle.NowFolderID);
-                }
+                OpenFolder(_pagetitle.NowFolderID);
             }
             else
             {
@@ -459,14 +457,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             XElement root = xDoc.Root;
             if (root.Element("status").Value == "0")
             {
-                if (_pagetitle.NowFolderID == _pagetitle.OriginalFolderID)
-                {
-                    OpenFolder(_pagetitle.NowFolderID);
-                }
-                else
-                {
-                    OpenFolderBrowse(_pagetitle.NowFolderID);
-                }
+                OpenFolder(_pagetitle.NowFolderID);
             }
             else
             {
@@ -642,14 +633,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         protected void appbntrefresh_click(object sender, EventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (_pagetitle.NowFolderID == _pagetitle.OriginalFolderID)
-            {
-                OpenFolder(_pagetitle.NowFolderID);
-            }
-            else
-            {
-                OpenFolderBrowse(_pagetitle.NowFolderID);
-            }
+            OpenFolder(_pagetitle.NowFolderID);
         }
         protected void appbntresearch_click(object sender, EventArgs e)
         {

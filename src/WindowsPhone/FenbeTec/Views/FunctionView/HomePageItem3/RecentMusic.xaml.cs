@@ -45,7 +45,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         private BackgroundWorker _BackWorker;
         private bool gIsIndeterminate;
         private String _FirstCountStr = "";
-        private List<string> musictype = new List<string>() { "MP3", "WMV" };
+        private List<string> musictype = new List<string>() { "MP3", "AAC" };
         private List<string> vediotype = new List<string>() { "WMV", "AVI", "MP4","WAV" };
         private List<string> filetype = new List<string>() { "DOC", "DOCX", "TXT", "PPT", "PPTX", "PDF", "XLSX", "XLS", "XML" };
         private List<string> imagetype = new List<string>() { "JPG", "PNG", "JPEG" };
@@ -559,7 +559,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
             }
             
 
-            _searchserver.sqlQuery(_token.TokenString, _token.Id, "", "20", "0", FullTextSqlQueryRequest.KIND.FILE,TP_MUSIC);
+            _searchserver.sqlQuery(_token.TokenString, _token.Id, "", "20", "0", FullTextSqlQueryRequest.KIND.FILE,type);
             _NowFolderRoot = Folder;
         }
 
