@@ -19,192 +19,6 @@ using FenbeTec.Model;
 
 namespace FenbeTec
 {
-    public class StarredItem : INotifyPropertyChanged
-    {
-        private int _OrderByNum;
-        private string _MarkID;
-        private string _MarkUrl;
-        private string _CreateDate;
-        private string _FileID;
-        private string _Size;
-        private string _TypeUrl;
-        private string _TypeStr;
-        private string _FileName;
-        private string _GroupDate;
-        private bool _IsFolder;
-
-        public int OrderByNum
-        {
-            get { return _OrderByNum; }
-            set { _OrderByNum = value; }
-        }
-
-        public string MarkID
-        {
-            get
-            {
-                return _MarkID;
-            }
-            set
-            {
-                if (value != _MarkID)
-                {
-                    _MarkID = value;
-                    NotifyPropertyChanged("MarkID");
-                }
-            }
-        }
-
-        public string MarkUrl {
-            get
-            {
-                return _MarkUrl;
-            }
-            set
-            {
-                if (value != _MarkUrl)
-                {
-                    _MarkUrl = value;
-                    NotifyPropertyChanged("MarkUrl");
-                }
-            }
-        }
-
-        public string CreateDate
-        {
-            get
-            {
-                return _CreateDate;
-            }
-            set
-            {
-                if (value != _CreateDate)
-                {
-                    _CreateDate = value;
-                    NotifyPropertyChanged("CreateDate");
-                }
-            }
-        }
-
-        public string FileID
-        {
-            get
-            {
-                return _FileID;
-            }
-            set
-            {
-                if (value != _FileID)
-                {
-                    _FileID = value;
-                    NotifyPropertyChanged("FileID");
-                }
-            }
-        }
-
-        public string Size
-        {
-            get
-            {
-                return _Size;
-            }
-            set
-            {
-                if (value != _Size)
-                {
-                    _Size = value;
-                    NotifyPropertyChanged("Size");
-                }
-            }
-        }
-
-        public string TypeUrl
-        {
-            get
-            {
-                return _TypeUrl;
-            }
-            set
-            {
-                if (value != _TypeUrl)
-                {
-                    _TypeUrl = value;
-                    NotifyPropertyChanged("TypeUrl");
-                }
-            }
-        }
-
-        public string TypeStr
-        {
-            get
-            {
-                return _TypeStr;
-            }
-            set
-            {
-                if (value != _TypeStr)
-                {
-                    _TypeStr = value;
-                    NotifyPropertyChanged("TypeStr");
-                }
-            }
-        }
-        public string FileName
-        {
-            get
-            {
-                return _FileName;
-            }
-            set
-            {
-                if (value != _FileName)
-                {
-                    _FileName = value;
-                    NotifyPropertyChanged("FileName");
-                }
-            }
-        }
-        public string GroupDate
-        {
-            get
-            {
-                return _GroupDate;
-            }
-            set
-            {
-                if (value != _GroupDate)
-                {
-                    _GroupDate = value;
-                    NotifyPropertyChanged("GroupDate");
-                }
-            }
-        }
-
-        public bool IsFolder
-        {
-            get
-            {
-                return _IsFolder;
-            }
-            set
-            {
-                if (value != _IsFolder)
-                {
-                    _IsFolder = value;
-                    NotifyPropertyChanged("IsFolder");
-                }
-            }
-        }
-
-        public event PropertyChangedEventHandler PropertyChanged;
-        private void NotifyPropertyChanged(string propertyName)
-        {
-            if (null != PropertyChanged)
-            {
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            }
-        }
-    }
     public class SharesViewModel : INotifyPropertyChanged
     {
         public ObservableCollection<SpaceListItem> Items { get; private set; }
@@ -214,7 +28,7 @@ namespace FenbeTec
             Items = new ObservableCollection<SpaceListItem>();
         }
 
-        public IEnumerable LoadData(IEnumerable sycndata)
+        public IEnumerable LoadData(IEnumerable syncdata)
         {
             Items.Clear();
             String MarkUrl;
@@ -222,7 +36,7 @@ namespace FenbeTec
             CommonFactory cf;
             List<String> lsext;
 
-            foreach (XElement el in sycndata)
+            foreach (XElement el in syncdata)
             {
                 MarkUrl = "";
                 MarkID = "";
@@ -290,7 +104,7 @@ namespace FenbeTec
             return Items;
         }
 
-        public IEnumerable FolderBrowseLoadData(IEnumerable sycndata)
+        public IEnumerable FolderBrowseLoadData(IEnumerable syncdata)
         {
             Items.Clear();
             String gStrContextdisplay;
@@ -300,7 +114,7 @@ namespace FenbeTec
             CommonFactory cf;
             List<String> lsext;
 
-            foreach (XElement el in sycndata)
+            foreach (XElement el in syncdata)
             {
                 gStrContextdisplay = el.Element("display").Value;
                 gByteContextdisplay = Convert.FromBase64String(gStrContextdisplay);
