@@ -23,10 +23,10 @@ namespace FenbeTec
         {
             this.Items = new ObservableCollection<SpaceListItem>();
         }
-        public IEnumerable LoadData(IEnumerable sycndata)
+        public IEnumerable LoadData(IEnumerable syncdata)
         {
             Items.Clear();
-            foreach (XElement sitem in sycndata)
+            foreach (XElement sitem in syncdata)
             {
                 string temp1 = sitem.Element("display").Value;
                 byte[] bytes = System.Convert.FromBase64String(temp1);

@@ -7,7 +7,7 @@ namespace FenbeTec
     using System.ComponentModel;
     using System.Text;
     using System.Xml.Linq;
-    public class MySycnFolderViewModel : System.ComponentModel.INotifyPropertyChanged
+    public class MySyncFolderViewModel : System.ComponentModel.INotifyPropertyChanged
     {
         //單一筆子檔名資訊
         private SpaceListItem _SpaceListItem;
@@ -17,7 +17,7 @@ namespace FenbeTec
         {
             get; private set;
         }
-        public MySycnFolderViewModel()
+        public MySyncFolderViewModel()
         {
 
 
@@ -63,11 +63,11 @@ namespace FenbeTec
             return this.Items;
         }
 
-        public System.Collections.IEnumerable LoadData(System.Collections.IEnumerable sycndata)
+        public System.Collections.IEnumerable LoadData(System.Collections.IEnumerable syncdata)
         {
            
             this.Items.Clear();
-            foreach (XElement entry in sycndata)
+            foreach (XElement entry in syncdata)
             {
                 string DecodeName = entry.Element("display").Value;
                 byte[] temp = Convert.FromBase64String(DecodeName);

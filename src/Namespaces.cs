@@ -4,4 +4,3 @@ namespace FenbeTec.Helpers { internal static class HelpersNamespace { } }
 namespace FenbeTec.UserStorage { internal static class UserStorageNamespace { } }
 namespace FenbeTec.Models.DataModel { internal static class DataModelNamespace { } }
 namespace FenbeTec.ViewModels.DataService { internal static class DataServiceNamespace { } }
-namespace FenbeTec.Views.FunctionView.HomePageItem3 { internal static class HomePageItem3Namespace { } }

@@ -76,12 +76,12 @@ namespace FenbeTec
             set { _pageTitlestack = value; }
         }
 
-        public enum PAGEEVTNE
+        public enum PAGEEVENT
         {
             PUSH,POP,PEEK
         }
         
-        public void GetNowTitle(string title,PAGEEVTNE pageevent){
+        public void GetNowTitle(string title,PAGEEVENT pageevent){
 
             if (_pageTitlestack == null)
             {
@@ -90,14 +90,14 @@ namespace FenbeTec
 
                 NowTitle = title;
                 ParentTitle = title;
-                GetNowTitle(title, PAGEEVTNE.PUSH);
+                GetNowTitle(title, PAGEEVENT.PUSH);
                 return;
             }
 
                 switch (pageevent)
                 {
 
-                    case PAGEEVTNE.PUSH:
+                    case PAGEEVENT.PUSH:
                        
                         #region | PUSH |
                         if (PageTitlestack.Count >=1)
@@ -108,7 +108,7 @@ namespace FenbeTec
                         break;
                         #endregion
 
-                    case PAGEEVTNE.PEEK:
+                    case PAGEEVENT.PEEK:
                         #region | PEEK |
                         if (ParentTitle == NowTitle)
                         {
@@ -140,7 +140,7 @@ namespace FenbeTec
 
                         break;
                         #endregion
-                    case PAGEEVTNE.POP:
+                    case PAGEEVENT.POP:
                         #region | POP |
                         if (PageTitlestack.Count != 0) { 
                         PageTitlestack.Pop();

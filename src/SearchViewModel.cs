@@ -59,10 +59,10 @@ namespace FenbeTec
         /// <summary>
         /// 儲存的搜尋
         /// </summary>
-        public IEnumerable SearchSavedLoadData(IEnumerable sycndata)
+        public IEnumerable SearchSavedLoadData(IEnumerable syncdata)
         {
             Items.Clear();
-            foreach (XElement folder in sycndata)
+            foreach (XElement folder in syncdata)
             {
                 string creatdate = folder.Element("display").Value.Replace(" ", "+");
                 byte[] creatdate_b64 = Convert.FromBase64String(creatdate);
@@ -117,10 +117,10 @@ namespace FenbeTec
         /// <summary>
         /// 瀏覽目錄
         /// </summary>
-        public IEnumerable LoadFolderBrowse(IEnumerable sycndata)
+        public IEnumerable LoadFolderBrowse(IEnumerable syncdata)
         {
             Items.Clear();
-            foreach (XElement folder in sycndata)
+            foreach (XElement folder in syncdata)
             {
                 string creatdate = folder.Element("display").Value;
                 byte[] creatdate_b64 = Convert.FromBase64String(creatdate);
@@ -176,10 +176,10 @@ namespace FenbeTec
         /// <summary>
         /// 讀取檔案資料
         /// </summary>
-        public IEnumerable LoadDataFile(IEnumerable sycndata)
+        public IEnumerable LoadDataFile(IEnumerable syncdata)
         {
             Items.Clear();
-            foreach (XElement folder in sycndata)
+            foreach (XElement folder in syncdata)
             {
                 string response = "";
                 string Marks = "";
@@ -230,10 +230,10 @@ namespace FenbeTec
         /// <summary>
         /// 讀取目錄資料
         /// </summary>
-        public IEnumerable LoadDataFolder(IEnumerable sycndata)
+        public IEnumerable LoadDataFolder(IEnumerable syncdata)
         {
             Items.Clear();
-            foreach (XElement folder in sycndata)
+            foreach (XElement folder in syncdata)
             {
                 string response = "";
                 string Marks = "";

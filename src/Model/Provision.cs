@@ -5,7 +5,7 @@ using Microsoft.Phone.Info;
 
 namespace FenbeTec.Model
 {
-    public class Provison
+    public class Provision
     {
         private const string _clienttype="0";
         private string _clientversion;
@@ -15,7 +15,7 @@ namespace FenbeTec.Model
         private string _uuid;
         private string _mac;
 
-        public Provison()
+        public Provision()
         {
             _clientversion = "";
             _manufacturer = Microsoft.Phone.Info.DeviceStatus.DeviceManufacturer;

@@ -11,10 +11,10 @@ namespace FenbeTec.ViewModels
     {
         private CommonFactory _comm = new CommonFactory();
 
-        public List<Group<RecentItem>> LoadData(IEnumerable<XElement> sycndata)
+        public List<Group<RecentItem>> LoadData(IEnumerable<XElement> syncdata)
         {
             List<Group<RecentItem>> groups = new List<Group<RecentItem>>();
-            foreach (XElement foo in sycndata)
+            foreach (XElement foo in syncdata)
             {
                 List<string> t = _comm.chkSnycType(foo.Element("rawentryname").Value);
                 string gtime = foo.Element("time").Value;

@@ -9,9 +9,9 @@ namespace FenbeTec
     /// </summary>
     public class RecentPhotoViewModel : SearchViewModel
     {
-        public IEnumerable LoadData(IEnumerable<XElement> sycndata)
+        public IEnumerable LoadData(IEnumerable<XElement> syncdata)
         {
-            return LoadDataFile(sycndata);
+            return LoadDataFile(syncdata);
         }
     }
 }

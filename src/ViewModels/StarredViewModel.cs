@@ -27,9 +27,9 @@ namespace FenbeTec
 	            private set;
         	}
 
-	        public IEnumerable LoadDataFile(IEnumerable sycndata)
+	        public IEnumerable LoadDataFile(IEnumerable syncdata)
         	{
-            		foreach (XElement foo in sycndata)
+            		foreach (XElement foo in syncdata)
             		{
                 		string gmarks = "";
                 		string gmarkType = "";
@@ -67,10 +67,10 @@ namespace FenbeTec
             		return this.Items;
         	}
 
-        	public IEnumerable LoadDataFolder(IEnumerable sycndata)
+        	public IEnumerable LoadDataFolder(IEnumerable syncdata)
         	{
             		this.Items.Clear();
-            		foreach (XElement foo in sycndata)
+            		foreach (XElement foo in syncdata)
             		{
                 		string gmarks = "";
                 		string gmarkType = "";
@@ -120,10 +120,10 @@ namespace FenbeTec
        	   	}
         	}
 
-        	public IEnumerable LoadData(IEnumerable sycndata)
+        	public IEnumerable LoadData(IEnumerable syncdata)
         	{
         		this.Items.Clear();
-			foreach (XElement foo in sycndata)
+			foreach (XElement foo in syncdata)
 			{
 				string gname = foo.Element("display").Value;
 				byte[] decbuff = Convert.FromBase64String(gname);

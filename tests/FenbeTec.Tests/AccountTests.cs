@@ -110,8 +110,8 @@ namespace FenbeTec.Tests
             {
                 { "tap MySyncFolderTile", "HomePageItem1.MySyncFolder" }, { "tap BackUpDataTile", "HomePageItem1.BackedUpDataPage" },
                 { "tap MyCollectionTile", "HomePageItem1.MyCollectionPage" }, { "tap StarTile", "HomePageItem2.StarredPage" },
-                { "tap RecentChangesTile", "HmoePageItem3.RecentFile" }, { "tap MusicTile", "HmoePageItem3.RecentMusic" },
-                { "tap PhotoTile", "HmoePageItem3.RecentPhoto" }, { "tap MySharesTile", "HomePageItem4.MyShares" },
+                { "tap RecentChangesTile", "HomePageItem3.RecentFile" }, { "tap MusicTile", "HomePageItem3.RecentMusic" },
+                { "tap PhotoTile", "HomePageItem3.RecentPhoto" }, { "tap MySharesTile", "HomePageItem4.MyShares" },
                 { "appbar 0", "SearchPage" }, { "appbar 1", "Settings" }
             };
             for (int i = 0; i < tiles.GetLength(0); i++)
@@ -154,7 +154,7 @@ namespace FenbeTec.Tests
         [Fact]
         public void TheProvisionIsWellFormedXml()
         {
-            XElement provision = XElement.Parse(new Model.Provison().toXml());
+            XElement provision = XElement.Parse(new Model.Provision().toXml());
             Assert.Equal("provision", provision.Name.LocalName);
             Assert.Equal("0", provision.Element("clienttype").Value);
         }

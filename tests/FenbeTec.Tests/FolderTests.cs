@@ -52,7 +52,7 @@ namespace FenbeTec.Tests
             Assert.Contains("| Docs |", p.Do("appmenu 1", "input Docs"));
             p.Upload("", "late.txt");
             Assert.Contains("| late.txt |", p.Do("appbar 1"));
-            string docs = p.Do("select MySycnPFolderList 0");
+            string docs = p.Do("select MySyncFolderList 0");
             Assert.Contains("\nDocs", docs);
             Assert.Contains("0: " + Empty, docs);
             Assert.Contains("| pic.jpg |", p.Do("appmenu 0", "photo " + Phone.TempFile("p.jpg", new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 }), "input pic"));
@@ -101,7 +101,7 @@ namespace FenbeTec.Tests
             p.Upload("", "a.txt");
             p.Upload("", "z.txt");
             p.Do("tap MySyncFolderTile", "appmenu 1", "input Docs");
-            string sync = p.Do("hold MySycnPFolderList 1", "menu 0", "hold MySycnPFolderList 0", "menu 0");
+            string sync = p.Do("hold MySyncFolderList 1", "menu 0", "hold MySyncFolderList 0", "menu 0");
             Assert.Contains("| Docs | ", sync);
             Assert.Contains("| a.txt |", sync);
             Assert.Equal(2, sync.Split("[icon_star_on.png]").Length - 1);
@@ -117,7 +117,7 @@ namespace FenbeTec.Tests
         {
             Phone p = SignedIn();
             Assert.DoesNotContain("[Exception]", Printed(p, "tap StarTile", "select StarredList 0"));
-            p.Do("back", "tap MySyncFolderTile", "appmenu 1", "input Empty", "hold MySycnPFolderList 0", "menu 0", "back", "tap StarTile");
+            p.Do("back", "tap MySyncFolderTile", "appmenu 1", "input Empty", "hold MySyncFolderList 0", "menu 0", "back", "tap StarTile");
             Assert.Contains("0: " + Empty, p.Do("select StarredList 0"));
             Assert.DoesNotContain("[Exception]", Printed(p, "select StarredList 0"));
         }
@@ -127,7 +127,7 @@ namespace FenbeTec.Tests
         {
             Phone p = SignedIn();
             p.Upload("", "z.txt");
-            p.Do("tap MySyncFolderTile", "appmenu 1", "input Docs", "hold MySycnPFolderList 0", "menu 0", "back");
+            p.Do("tap MySyncFolderTile", "appmenu 1", "input Docs", "hold MySyncFolderList 0", "menu 0", "back");
             p.Upload(Array.Find(Phone.Nodes(), n => (string)n.Attribute("name") == "Docs").Attribute("id").Value, "a.txt");
             p.Do("tap StarTile", "select StarredList 0");
             Assert.Contains("0: a.txt", p.Do("appbar 1"));
@@ -184,7 +184,7 @@ namespace FenbeTec.Tests
             p.Upload("", "a.txt");
             Assert.Contains("0: " + Empty, p.Do("tap MySharesTile"));
             p.Do("back", "tap MySyncFolderTile");
-            Assert.Contains("[MessageBox] Share code: ", Printed(p, "hold MySycnPFolderList 0", "menu get share code"));
+            Assert.Contains("[MessageBox] Share code: ", Printed(p, "hold MySyncFolderList 0", "menu get share code"));
             Assert.Contains("| a.txt |", p.Do("back", "tap MySharesTile"));
             Assert.Contains("3.00B | [icon_star_on.png]", p.Do("hold SharedList 0", "menu 0"));
             Assert.Contains("0: " + Empty, p.Do("hold SharedList 0", "menu unshare"));
@@ -195,7 +195,7 @@ namespace FenbeTec.Tests
         {
             Phone p = SignedIn();
             p.Upload("", "other.txt");
-            p.Do("tap MySyncFolderTile", "appmenu 1", "input Docs", "hold MySycnPFolderList 0", "menu get share code", "back");
+            p.Do("tap MySyncFolderTile", "appmenu 1", "input Docs", "hold MySyncFolderList 0", "menu get share code", "back");
             string docs = (string)Array.Find(Phone.Nodes(), n => (string)n.Attribute("name") == "Docs").Attribute("id");
             p.Upload(docs, "a.txt");
             p.Upload(docs, "c.txt");
@@ -217,18 +217,18 @@ namespace FenbeTec.Tests
             Phone p = SignedIn();
             p.Upload("", "a.txt");
             p.Do("tap MySyncFolderTile");
-            Assert.Contains("[icon_star_on.png]", p.Do("hold MySycnPFolderList 0", "menu add star"));
-            Assert.Contains("[icon_star_off.png]", p.Do("hold MySycnPFolderList 0", "menu remove star"));
-            string mail = Printed(p, "hold MySycnPFolderList 0", "menu share");
-            string code = Printed(p, "hold MySycnPFolderList 0", "menu get share code").Trim().Substring("[MessageBox] Share code: ".Length);
+            Assert.Contains("[icon_star_on.png]", p.Do("hold MySyncFolderList 0", "menu add star"));
+            Assert.Contains("[icon_star_off.png]", p.Do("hold MySyncFolderList 0", "menu remove star"));
+            string mail = Printed(p, "hold MySyncFolderList 0", "menu share");
+            string code = Printed(p, "hold MySyncFolderList 0", "menu get share code").Trim().Substring("[MessageBox] Share code: ".Length);
             Assert.Contains("[Email] to: , subject: a@b.cd shared a file with you", mail);
             Assert.Contains("https://share.webstorage.local/s/" + code, mail);
             Assert.Contains("share code: " + code, mail);
-            Assert.Contains("[InputPrompt] Enter a name: = a", p.Do("hold MySycnPFolderList 0", "menu rename"));
+            Assert.Contains("[InputPrompt] Enter a name: = a", p.Do("hold MySyncFolderList 0", "menu rename"));
             Assert.Contains("| b.txt |", p.Do("input b"));
-            Assert.Contains("Are you sure you want to delete \"b.txt\"?", Printed(p, "answer cancel", "hold MySycnPFolderList 0", "menu delete"));
+            Assert.Contains("Are you sure you want to delete \"b.txt\"?", Printed(p, "answer cancel", "hold MySyncFolderList 0", "menu delete"));
             Assert.Contains("| b.txt |", p.Do("show"));
-            Assert.Contains("0: " + Empty, p.Do("answer ok", "hold MySycnPFolderList 0", "menu delete"));
+            Assert.Contains("0: " + Empty, p.Do("answer ok", "hold MySyncFolderList 0", "menu delete"));
         }
 
         [Fact]
@@ -240,10 +240,10 @@ namespace FenbeTec.Tests
             string jpg = p.Upload("", "pic.jpg"), mp3 = p.Upload("", "song.mp3");
             p.Do("tap MySyncFolderTile");
             string tail = "/?dis=79121237&fi=";
-            Assert.Contains("[MediaPlayer] https://wr.webstorage.local/webrelay/directdownload/" + Token().TokenString + tail + mp3 + "&pv=1", Printed(p, "select MySycnPFolderList 3"));
-            Assert.Contains("[WebBrowser] https://wr.webstorage.local/webrelay/directdownload/" + Token().TokenString + tail + txt + "&pv=1", Printed(p, "select MySycnPFolderList 1"));
-            Assert.Contains("[MessageBox] This file type is not supported.", Printed(p, "select MySycnPFolderList 0"));
-            string viewer = p.Do("select MySycnPFolderList 2");
+            Assert.Contains("[MediaPlayer] https://wr.webstorage.local/webrelay/directdownload/" + Token().TokenString + tail + mp3 + "&pv=1", Printed(p, "select MySyncFolderList 3"));
+            Assert.Contains("[WebBrowser] https://wr.webstorage.local/webrelay/directdownload/" + Token().TokenString + tail + txt + "&pv=1", Printed(p, "select MySyncFolderList 1"));
+            Assert.Contains("[MessageBox] This file type is not supported.", Printed(p, "select MySyncFolderList 0"));
+            string viewer = p.Do("select MySyncFolderList 2");
             Assert.StartsWith("== FenbeTec.Views.FunctionView.PhotoViewer", viewer);
             Assert.Contains("PhotoImage: [https://wr.webstorage.local/webrelay/directdownload/" + Token().TokenString + tail + jpg + "&pv=1]", viewer);
             Assert.Contains("| pic.jpg |", p.Do("back"));
@@ -268,10 +268,10 @@ namespace FenbeTec.Tests
         {
             Phone p = SignedIn();
             p.Do("tap MySyncFolderTile", "appmenu 1", "input Docs");
-            Assert.Contains("[InputPrompt] Enter a name: = Docs", p.Do("hold MySycnPFolderList 0", "menu rename"));
+            Assert.Contains("[InputPrompt] Enter a name: = Docs", p.Do("hold MySyncFolderList 0", "menu rename"));
             Assert.Contains("| Papers |", p.Do("input Papers"));
-            Assert.Contains("[MessageBox] Please enter a name.", Printed(p, "hold MySycnPFolderList 0", "menu rename", "input"));
-            Assert.Contains("[MessageBox] Please enter a valid name", Printed(p, "hold MySycnPFolderList 0", "menu rename", "input a*b"));
+            Assert.Contains("[MessageBox] Please enter a name.", Printed(p, "hold MySyncFolderList 0", "menu rename", "input"));
+            Assert.Contains("[MessageBox] Please enter a valid name", Printed(p, "hold MySyncFolderList 0", "menu rename", "input a*b"));
             p.Do("appmenu 0", "photo " + Phone.TempFile("p.jpg", new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 }));
             Assert.Contains("[MessageBox] Please enter a name.", Printed(p, "input"));
             Assert.Contains("[MessageBox] Please enter a valid name", Printed(p, "input a?b"));

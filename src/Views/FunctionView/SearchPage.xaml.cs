@@ -22,7 +22,7 @@ namespace FenbeTec.Views.FunctionView
         #region "variable"
         private FenbeTec.Model.Token _token = new FenbeTec.Model.Token();
         private InfoRelay _inforelay;
-        private SpaceListItem mysycnitem;
+        private SpaceListItem mysyncitem;
         private SearchViewModel getfolder = new SearchViewModel();
         private ErrorCode _error = new ErrorCode();
         private Verification _verification = new Verification();
@@ -186,17 +186,17 @@ namespace FenbeTec.Views.FunctionView
         private void MenuDel_Click(object sender, RoutedEventArgs e)
         {
 
-            MessageBoxResult selection = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("long_click_delete") + "\n" + string.Format(FenbeTec.Res.LocalizedStrings.getString("dialog_delete_confirm"), mysycnitem.FolderName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
+            MessageBoxResult selection = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("long_click_delete") + "\n" + string.Format(FenbeTec.Res.LocalizedStrings.getString("dialog_delete_confirm"), mysyncitem.FolderName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
             if (selection == MessageBoxResult.OK)
             {
-                if (mysycnitem.IsFolder == false)
+                if (mysyncitem.IsFolder == false)
                 {
-                    _inforelay.FileRemove(_token.TokenString, _token.Id, mysycnitem.FolderID);
+                    _inforelay.FileRemove(_token.TokenString, _token.Id, mysyncitem.FolderID);
                     _inforelay.ApiCompleted += new BaseApi.ApiCompletedHandler(Menu_DeleteCompleted);
                 }
                 else
                 {
-                    _inforelay.FolderRemove(_token.TokenString, _token.Id, mysycnitem.FolderID);
+                    _inforelay.FolderRemove(_token.TokenString, _token.Id, mysyncitem.FolderID);
                     _inforelay.ApiCompleted += new BaseApi.ApiCompletedHandler(Menu_DeleteCompleted);
                 }
 
@@ -210,7 +210,7 @@ namespace FenbeTec.Views.FunctionView
             var result = SearchSavedList.ItemContainerGenerator.ContainerFromItem((sender as ContextMenu).DataContext) as System.Windows.Controls.ListBoxItem;
             menu = (ContextMenu)sender;
             menu.IsOpen = true;
-            mysycnitem = result.DataContext as SpaceListItem;
+            mysyncitem = result.DataContext as SpaceListItem;
             var target = menu.Items[0];
             menu.IsOpen = true;
         }

@@ -184,7 +184,7 @@ namespace FenbeTec.Views.FunctionView
                 SearchList.ItemsSource = _list;
 
                 _pagetitle = this.Resources["PageTitleNavigation"] as PageTitleNavigation;
-                _pagetitle.GetNowTitle(String.Format(Res.LocalizedStrings.getString("app_search_navtxt"),_Totle,_SearchText),PageTitleNavigation.PAGEEVTNE.PEEK);
+                _pagetitle.GetNowTitle(String.Format(Res.LocalizedStrings.getString("app_search_navtxt"),_Totle,_SearchText),PageTitleNavigation.PAGEEVENT.PEEK);
             }
             else
             {
@@ -238,14 +238,14 @@ namespace FenbeTec.Views.FunctionView
                 if (items.Count() != 0)
                 {
                     SearchList.ItemsSource = getfolder.LoadFolderBrowse(items);
-                    _pagetitle.GetNowTitle("",PageTitleNavigation.PAGEEVTNE.PEEK);
+                    _pagetitle.GetNowTitle("",PageTitleNavigation.PAGEEVENT.PEEK);
                 }
                 else
                 {
 
                     List<MyCollectionItem> li = new List<MyCollectionItem>();
                     li.Add(new MyCollectionItem { FolderName = Res.LocalizedStrings.getString("fool_proof_folder_empty") });
-                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                     SearchList.ItemsSource = li;
 
                 }
@@ -272,13 +272,13 @@ namespace FenbeTec.Views.FunctionView
 
             _inforelay = new Com.Webstorage.Api.InfoRelay("https://" + _token.Inforelay);
 
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "1");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "1");
             }
             else
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "1");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "1");
             }
 
             _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_ApiCompleted);
@@ -291,13 +291,13 @@ namespace FenbeTec.Views.FunctionView
             _Progress.ShowProgress("", 150, 5);
             _inforelay = new Com.Webstorage.Api.InfoRelay("https://" + _token.Inforelay);
 
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "");
             }
             else
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "");
             }
             _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_ApiCompleted);
         }
@@ -352,13 +352,13 @@ namespace FenbeTec.Views.FunctionView
             _inforelay = new Com.Webstorage.Api.InfoRelay("https://" + _token.Inforelay);
             _Progress.ShowProgress("", 150, 5);
 
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "0");
             }
             else
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "0");
             }
             _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_ShareCompleted);
         }
@@ -396,7 +396,7 @@ namespace FenbeTec.Views.FunctionView
         String renameext = "";
         private void MenuRename_click(object sender, RoutedEventArgs e)
         {
-            String[] name = _comm.SplitReName(mysycnitem.FolderName);
+            String[] name = _comm.SplitReName(mysyncitem.FolderName);
             var renameprompt = new InputPrompt()
             {
                 Message = Res.LocalizedStrings.getString("box_msg_rename_folder"),
@@ -419,14 +419,14 @@ namespace FenbeTec.Views.FunctionView
                     _inforelay = new Com.Webstorage.Api.InfoRelay(("https://" + _token.Inforelay));
                     _Progress.ShowProgress("", 150, 5);
 
-                    if (mysycnitem.IsFolder)
+                    if (mysyncitem.IsFolder)
                     {
-                        _inforelay.FolderRename(_token.TokenString, _token.Id, mysycnitem.FolderID, result + renameext);
+                        _inforelay.FolderRename(_token.TokenString, _token.Id, mysyncitem.FolderID, result + renameext);
                         _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(RenameFileFolder_ApiCompleted);
                     }
                     else
                     {
-                        _inforelay.FileRename(_token.TokenString, _token.Id, mysycnitem.FolderID, result+ renameext);
+                        _inforelay.FileRename(_token.TokenString, _token.Id, mysyncitem.FolderID, result+ renameext);
                         _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(RenameFileFolder_ApiCompleted);
                     }
                 }
@@ -482,7 +482,7 @@ namespace FenbeTec.Views.FunctionView
 
         private void MenuDelete_click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult resultd = MessageBox.Show(Res.LocalizedStrings.getString("long_click_delete") + "\n" + string.Format(Res.LocalizedStrings.getString("dialog_delete_confirm"), mysycnitem.FolderName),
+            MessageBoxResult resultd = MessageBox.Show(Res.LocalizedStrings.getString("long_click_delete") + "\n" + string.Format(Res.LocalizedStrings.getString("dialog_delete_confirm"), mysyncitem.FolderName),
                                         "BRIVERIA WebStorage",
                                         MessageBoxButton.OKCancel);
 
@@ -494,14 +494,14 @@ namespace FenbeTec.Views.FunctionView
 
 
 
-                if (!mysycnitem.IsFolder)
+                if (!mysyncitem.IsFolder)
                 {
-                    _inforelay.FileRemove(_token.TokenString, _token.Id, mysycnitem.FolderID);
+                    _inforelay.FileRemove(_token.TokenString, _token.Id, mysyncitem.FolderID);
                     _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_DeleteCompleted);
                 }
                 else
                 {
-                    _inforelay.FolderRemove(_token.TokenString, _token.Id, mysycnitem.FolderID);
+                    _inforelay.FolderRemove(_token.TokenString, _token.Id, mysyncitem.FolderID);
                     _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_DeleteCompleted);
                 }
             }
@@ -555,13 +555,13 @@ namespace FenbeTec.Views.FunctionView
             _inforelay = new Com.Webstorage.Api.InfoRelay("https://" + _token.Inforelay);
             _Progress.ShowProgress("", 150, 5);
 
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "0");
             }
             else
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "0");
             }
             _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_SharecodeCompleted);
         }
@@ -608,7 +608,7 @@ namespace FenbeTec.Views.FunctionView
             if (itemSelected.IsFolder)
             {
                 _Progress.ShowProgress("", 30, 5);
-                _pagetitle.GetNowTitle(itemSelected.FolderName, PageTitleNavigation.PAGEEVTNE.PUSH);
+                _pagetitle.GetNowTitle(itemSelected.FolderName, PageTitleNavigation.PAGEEVENT.PUSH);
                 OpenFolderBrowse(itemSelected.FolderID);
             }
             else if (musictype.Contains(itemSelected.TypeStr.ToUpper()))
@@ -753,7 +753,7 @@ namespace FenbeTec.Views.FunctionView
                 return;
             }
 
-            _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.POP);
+            _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.POP);
 
             if (_pagetitle.PageTitlestack.Count >= 1)
             {
@@ -840,8 +840,8 @@ namespace FenbeTec.Views.FunctionView
             ListBoxItem lbItem = SearchList.ItemContainerGenerator.ContainerFromItem((sender as ContextMenu).DataContext) as ListBoxItem;
             menu = (ContextMenu)sender;
             menu.IsOpen = true;
-            mysycnitem = lbItem.DataContext as SpaceListItem;
-            if (mysycnitem == null)
+            mysyncitem = lbItem.DataContext as SpaceListItem;
+            if (mysyncitem == null)
             {
                 menu.IsOpen = false;
                 return;
@@ -850,7 +850,7 @@ namespace FenbeTec.Views.FunctionView
             MenuItem AddstarMI = menu.Items[0] as MenuItem;
             menu.IsOpen = true;
 
-            if (mysycnitem.MarkID == "1")
+            if (mysyncitem.MarkID == "1")
             {
                 if (AddstarMI != null)
                 {
@@ -873,7 +873,7 @@ namespace FenbeTec.Views.FunctionView
 
         }
 
-        private SpaceListItem mysycnitem;
+        private SpaceListItem mysyncitem;
 
         private PageTitleNavigation _pagetitle;
 

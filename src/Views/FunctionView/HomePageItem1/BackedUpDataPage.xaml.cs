@@ -27,7 +27,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         private bool gIsIndeterminate;
         private Com.Webstorage.Api.InfoRelay _inforelay;
         private BackUpDataViewModel getfolder = new BackUpDataViewModel();
-        private SpaceListItem mysycnitem;
+        private SpaceListItem mysyncitem;
         private ContextMenu _menu;
         private CommonFactory _comm = new CommonFactory();
         private FenbeTec.Model.Token _token = new FenbeTec.Model.Token();
@@ -65,7 +65,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             _pagetitle.OriginalFolderID = "0";
             _pagetitle.ParentFolderID = "0";
             
-            _pagetitle.GetNowTitle(LocalizedStrings.getString("Space_MyBackups"), PageTitleNavigation.PAGEEVTNE.PUSH);
+            _pagetitle.GetNowTitle(LocalizedStrings.getString("Space_MyBackups"), PageTitleNavigation.PAGEEVENT.PUSH);
             this.OpenFolder("-3");
              
              this.Loaded += new RoutedEventHandler(MainPage_Loaded);
@@ -111,14 +111,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                 if (entry.Count() != 0)
                 {
                     BackUpList.ItemsSource = getfolder.LoadData(entry);
-                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                     _pagetitle.ParentFolderID = root.Element("parentfolder").Element("id").Value;
                 }
                 else
                 {
                     List<SpaceListItem> JustMessage = new List<SpaceListItem>();
                     JustMessage.Add(new SpaceListItem { FolderName = LocalizedStrings.getString("fool_proof_folder_empty") });
-                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                     _pagetitle.ParentFolderID = root.Element("parentfolder").Element("id").Value;
                     BackUpList.ItemsSource = JustMessage;
                 }
@@ -147,7 +147,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                 return;
             }
             //判斷頁面返回是由title bar返回或是點擊動作返回
-            _pagetitle.GetNowTitle(_pagetitle.ParentTitle, PageTitleNavigation.PAGEEVTNE.POP);
+            _pagetitle.GetNowTitle(_pagetitle.ParentTitle, PageTitleNavigation.PAGEEVENT.POP);
            
 
             _Progress.ShowProgress("", 0, 0);
@@ -238,11 +238,11 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             ListBoxItem item = BackUpList.ItemContainerGenerator.ContainerFromItem((sender as ContextMenu).DataContext) as ListBoxItem;
             _menu = (ContextMenu)sender;
             _menu.IsOpen = true;
-            mysycnitem = (item as ListBoxItem).DataContext as SpaceListItem;
+            mysyncitem = (item as ListBoxItem).DataContext as SpaceListItem;
             MenuItem mi = _menu.Items[0] as MenuItem;
             _menu.IsOpen = true;
 
-            if (mysycnitem.MarkID == "1")
+            if (mysyncitem.MarkID == "1")
             {
                 if (mi != null)
                 {
@@ -271,13 +271,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         protected void MenuAddStar_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "1");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "1");
             }
             else
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "1");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "1");
             }
             _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_ApiCompleted);
         }
@@ -285,13 +285,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         protected void MenuRemoveStar_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "");
             }
             else
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "");
             }
             _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_ApiCompleted);
         }
@@ -325,13 +325,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         protected void MenuShare_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "0");
             }
             else
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "0");
             }
             _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_ShareCompleted);
         }
@@ -362,13 +362,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         protected void MenuGetShareCode_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "0");
             }
             else
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "0");
             }
             _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(Menu_SharecodeCompleted);
         }
@@ -427,7 +427,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             currentitem = e.AddedItems[0] as SpaceListItem;
             if ((currentitem.TypeStr.ToUpper()).Equals("FOLDER"))
             {
-                _pagetitle.GetNowTitle(currentitem.FolderName, PageTitleNavigation.PAGEEVTNE.PUSH);
+                _pagetitle.GetNowTitle(currentitem.FolderName, PageTitleNavigation.PAGEEVENT.PUSH);
                 _Progress.ShowProgress("", 30, 5);
                 this.OpenFolder(currentitem.FolderID);
 

@@ -26,7 +26,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             InitializeComponent();
             _token = (Application.Current as App).App_Token;
             _pagetitle = Resources["PageTitleNavigation"] as PageTitleNavigation;
-            _pagetitle.GetNowTitle(LocalizedStrings.getString("Space_MyCollection"), PageTitleNavigation.PAGEEVTNE.PUSH);
+            _pagetitle.GetNowTitle(LocalizedStrings.getString("Space_MyCollection"), PageTitleNavigation.PAGEEVENT.PUSH);
             OpenFolder("0");
         }
 
@@ -49,7 +49,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             if (root.Element("status").Value == "0")
             {
                 _pagetitle.ParentFolderID = root.Element("parentfolder").Element("id").Value;
-                _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                 CollectionList.ItemsSource = getfolder.LoadData(root.Elements().Where(c => c.Name == "folder" || c.Name == "file"));
             }
             else
@@ -65,7 +65,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             SpaceListItem item = e.AddedItems[0] as SpaceListItem;
             if (item.IsFolder)
             {
-                _pagetitle.GetNowTitle(item.FolderName, PageTitleNavigation.PAGEEVTNE.PUSH);
+                _pagetitle.GetNowTitle(item.FolderName, PageTitleNavigation.PAGEEVENT.PUSH);
                 OpenFolder(item.FolderID);
             }
             CollectionList.SelectedIndex = -1;
@@ -75,7 +75,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         {
             if (_pagetitle.NowFolderID != "0")
             {
-                _pagetitle.GetNowTitle(_pagetitle.ParentTitle, PageTitleNavigation.PAGEEVTNE.POP);
+                _pagetitle.GetNowTitle(_pagetitle.ParentTitle, PageTitleNavigation.PAGEEVENT.POP);
                 OpenFolder(_pagetitle.ParentFolderID);
                 e.Cancel = true;
             }

@@ -30,7 +30,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
     public partial class MySyncFolder : PhoneApplicationPage
     {
         private string _Url = "";
-        MySycnFolderViewModel getfolder = new MySycnFolderViewModel();
+        MySyncFolderViewModel getfolder = new MySyncFolderViewModel();
         CommonFactory _comm = new CommonFactory();
         FenbeTec.Model.Token _token = new FenbeTec.Model.Token();
         Verification _verification = new Verification();
@@ -46,14 +46,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         private PageTitleNavigation _pagetitle;
         ErrorCode _error = new ErrorCode();
         private InfoRelay _inforelay;
-        private SpaceListItem mysycnitem;
+        private SpaceListItem mysyncitem;
         private ContextMenu menu;
         private bool count;
         MessagePrompt messagePrompt;
         private System.IO.Stream ChoosePhoto;
         private int _NextPage = 1;
         private bool _hasnextpage;
-        private MySycnFolderViewModel viewModel;
+        private MySyncFolderViewModel viewModel;
         /// <summary>
         /// Constructor for the Page.
         /// </summary>
@@ -80,7 +80,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             this.ApplicationBar.IsVisible = false;
             _inforelay = new InfoRelay(@"https://" + _token.Inforelay);
             _pagetitle = Resources["PageTitleNavigation"] as PageTitleNavigation;
-            _pagetitle.GetNowTitle("MySyncFolder", PageTitleNavigation.PAGEEVTNE.PUSH);
+            _pagetitle.GetNowTitle("MySyncFolder", PageTitleNavigation.PAGEEVENT.PUSH);
             InfoRelayHelper help = new InfoRelayHelper(@"https://" + _token.Inforelay);
             help.ApiCompleted += new InfoRelayHelper.ApiCompletedHandler(info_Help);
             help.FindPropfindMySyncFolder(_token.TokenString, _token.Id);
@@ -158,13 +158,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         protected void MenuAddStar_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "1");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "1");
             }
             else
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "1");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "1");
             }
             _inforelay.ApiCompleted += new InfoRelay.ApiCompletedHandler(Menu_ApiCompleted);
 
@@ -172,13 +172,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         protected void MenuRemoveStar_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "");
             }
             else
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "");
             }
 
             _inforelay.ApiCompleted += new InfoRelay.ApiCompletedHandler(Menu_ApiCompleted);
@@ -218,13 +218,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         protected void MenuShare_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "0");
             }
             else
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "0");
             }
 
             _inforelay.ApiCompleted += new InfoRelay.ApiCompletedHandler(Menu_ShareCompleted);
@@ -256,7 +256,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         }
         protected void MenuRename_click(object sender, RoutedEventArgs e)
         {
-                string[] fileformat = _comm.SplitReName(mysycnitem.FolderName);
+                string[] fileformat = _comm.SplitReName(mysyncitem.FolderName);
                 InputPrompt dialog = new InputPrompt();
                 dialog.Message = LocalizedStrings.getString("box_msg_rename_folder");
                 dialog.Value = fileformat[0];
@@ -280,14 +280,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                     if (_verification.IsSpac(result) == false)
                     {
                         _Progress.ShowProgress("", 150, 5);
-                        if (mysycnitem.IsFolder)
+                        if (mysyncitem.IsFolder)
                         {
-                            _inforelay.FolderRename(_token.TokenString, _token.Id, mysycnitem.FolderID, result + renameext);
+                            _inforelay.FolderRename(_token.TokenString, _token.Id, mysyncitem.FolderID, result + renameext);
                             _inforelay.ApiCompleted += new InfoRelay.ApiCompletedHandler(RenameFileFolder_ApiCompleted);
                         }
                         else
                         {
-                            _inforelay.FileRename(_token.TokenString, _token.Id, mysycnitem.FolderID, result + renameext);
+                            _inforelay.FileRename(_token.TokenString, _token.Id, mysyncitem.FolderID, result + renameext);
                             _inforelay.ApiCompleted += new InfoRelay.ApiCompletedHandler(RenameFileFolder_ApiCompleted);
 
                         }
@@ -330,18 +330,18 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         }
         protected void MenuDelete_click(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult dialogResult = MessageBox.Show(LocalizedStrings.getString("long_click_delete") + "\n" + string.Format(LocalizedStrings.getString("dialog_delete_confirm"), mysycnitem.FolderName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
+            MessageBoxResult dialogResult = MessageBox.Show(LocalizedStrings.getString("long_click_delete") + "\n" + string.Format(LocalizedStrings.getString("dialog_delete_confirm"), mysyncitem.FolderName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
             if (dialogResult == MessageBoxResult.OK)
             {
                 _Progress.ShowProgress("", 150, 5);
-                if (!mysycnitem.IsFolder)
+                if (!mysyncitem.IsFolder)
                 {
-                    _inforelay.FileRemove(_token.TokenString, _token.Id, mysycnitem.FolderID);
+                    _inforelay.FileRemove(_token.TokenString, _token.Id, mysyncitem.FolderID);
                     _inforelay.ApiCompleted += new InfoRelay.ApiCompletedHandler(Menu_DeleteCompleted);
                 }
                 else
                 {
-                    _inforelay.FolderRemove(_token.TokenString, _token.Id, mysycnitem.FolderID);
+                    _inforelay.FolderRemove(_token.TokenString, _token.Id, mysyncitem.FolderID);
                     _inforelay.ApiCompleted += new InfoRelay.ApiCompletedHandler(Menu_DeleteCompleted);
                 }
             }
@@ -371,13 +371,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         protected void MenuGetShareCode_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "0");
             }
             else
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "0");
             }
 
             _inforelay.ApiCompleted += new InfoRelay.ApiCompletedHandler(Menu_SharecodeCompleted);
@@ -637,7 +637,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             }
             else
             {
-                _pagetitle.GetNowTitle(_pagetitle.ParentTitle, PageTitleNavigation.PAGEEVTNE.POP);
+                _pagetitle.GetNowTitle(_pagetitle.ParentTitle, PageTitleNavigation.PAGEEVENT.POP);
                 _Progress.ShowProgress("", 30, 5);
                 if (_pagetitle.ParentFolderID != "-5" && _pagetitle.ParentFolderID != null)
                 {
@@ -758,8 +758,8 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                             {
                                 FolderName = LocalizedStrings.getString("fool_proof_folder_empty")
                             });
-                            MySycnPFolderList.ItemsSource = comitem;
-                            _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                            MySyncFolderList.ItemsSource = comitem;
+                            _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                             _pagetitle.ParentFolderID = doc.Element("parentfolder").Element("id").Value;
 
                         }
@@ -827,13 +827,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
 
         }
 
-        public MySycnFolderViewModel ViewModel
+        public MySyncFolderViewModel ViewModel
         {
             get
             {
                 if (this.viewModel == null)
                 {
-                    this.viewModel = new MySycnFolderViewModel();
+                    this.viewModel = new MySyncFolderViewModel();
 
                 }
 
@@ -863,8 +863,8 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
 
                     if (comitem.Count() != 0)
                     {
-                        MySycnPFolderList.ItemsSource = ViewModel.LoadData(comitem);
-                        _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                        MySyncFolderList.ItemsSource = ViewModel.LoadData(comitem);
+                        _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                         _pagetitle.ParentFolderID = doc.Element("parentfolder").Element("id").Value;
 
                     }
@@ -875,8 +875,8 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                         {
                             FolderName = LocalizedStrings.getString("fool_proof_folder_empty")
                         });
-                        MySycnPFolderList.ItemsSource = comitemm;
-                        _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                        MySyncFolderList.ItemsSource = comitemm;
+                        _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                         _pagetitle.ParentFolderID = doc.Element("parentfolder").Element("id").Value;
                     }
 
@@ -898,20 +898,20 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         }
 
         private double listselectpoint;
-        private void MySycnPFolderList_ManipulationStarted(object sender, System.Windows.Input.ManipulationStartedEventArgs e)
+        private void MySyncFolderList_ManipulationStarted(object sender, System.Windows.Input.ManipulationStartedEventArgs e)
         {
             listselectpoint = e.ManipulationOrigin.X;
         }
-        private void MySycnPFolderList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void MySyncFolderList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (MySycnPFolderList.SelectedIndex == -1)
+            if (MySyncFolderList.SelectedIndex == -1)
                 return;
             SpaceListItem l = e.AddedItems[0] as SpaceListItem;
             if (l.TypeStr.ToUpper().Equals("FOLDER"))
             {
                 _pagetitle.NowFolderID = l.FolderID;
                 _Progress.ShowProgress("", 30, 5);
-                _pagetitle.GetNowTitle(l.FolderName, PageTitleNavigation.PAGEEVTNE.PUSH);
+                _pagetitle.GetNowTitle(l.FolderName, PageTitleNavigation.PAGEEVENT.PUSH);
                 OpenFolder(l.FolderID);
             }
             else
@@ -979,23 +979,23 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             }
 
 
-            MySycnPFolderList.SelectedIndex = -1;
+            MySyncFolderList.SelectedIndex = -1;
         }
 
         private void ContextMenu_Opened(object sender, RoutedEventArgs e)
         {
             var item = (sender as ContextMenu).DataContext;
-            ListBoxItem currentListBoxItem = MySycnPFolderList.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
+            ListBoxItem currentListBoxItem = MySyncFolderList.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
             menu = (ContextMenu)sender;
             menu.IsOpen = true;
-            mysycnitem = currentListBoxItem.DataContext as SpaceListItem;
+            mysyncitem = currentListBoxItem.DataContext as SpaceListItem;
 
 
 
             MenuItem mitreadd = menu.Items[0] as MenuItem;
 
             menu.IsOpen = true;
-            if (mysycnitem.MarkID == "1")
+            if (mysyncitem.MarkID == "1")
             {
                 if (mitreadd != null) mitreadd.Click -= new RoutedEventHandler(MenuRemoveStar_click);
                 mitreadd.Header = FenbeTec.Res.LocalizedStrings.getString("long_click_remove_star");

@@ -55,7 +55,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
         private ErrorCode _error = new ErrorCode();     //判斷錯誤代碼的class
 
         InfoRelay _inforelay;
-        StarredItem mysycnitem = new StarredItem();     //目前長按的項目的物件
+        StarredItem mysyncitem = new StarredItem();     //目前長按的項目的物件
 
         ContextMenu _menu;
         SearchServer _searchserver;
@@ -85,7 +85,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
             _menu.IsOpen = false;
 
             _pagetitle = Resources["PageTitleNavigation"] as PageTitleNavigation;
-            _pagetitle.GetNowTitle(LocalizedStrings.getString("Tag_Star"), PageTitleNavigation.PAGEEVTNE.PUSH);
+            _pagetitle.GetNowTitle(LocalizedStrings.getString("Tag_Star"), PageTitleNavigation.PAGEEVENT.PUSH);
             Loaded += MainPage_Loaded;
         }
 
@@ -132,7 +132,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                     StarredList.ItemsSource = getfolder.LoadData(entry);
 
                     _pagetitle.ParentFolderID = file.Element("parentfolder").Element("id").Value;
-                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
 
                 }
                 else                                    //如果檔案總管沒有資料夾
@@ -142,7 +142,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                     StarredList.ItemsSource = statusContent;
 
                     _pagetitle.ParentFolderID = file.Element("parentfolder").Element("id").Value;
-                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                 }
             }
             else
@@ -227,12 +227,12 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
         {
             _Progress.ShowProgress("", 120, 5);
 
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysycnitem.FileID, "1");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysyncitem.FileID, "1");
             }else
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysycnitem.FileID, "1");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysyncitem.FileID, "1");
             }
             _inforelay.ApiCompleted += Menu_ApiCompleted;
         }
@@ -241,13 +241,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
         {
             _Progress.ShowProgress("",150, 5);
 
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysycnitem.FileID, "");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysyncitem.FileID, "");
             }
             else
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysycnitem.FileID, "");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysyncitem.FileID, "");
             }
             _inforelay.ApiCompleted += Menu_ApiCompleted;
         }
@@ -295,13 +295,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
         {
             _Progress.ShowProgress("",150, 5);
 
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysycnitem.FileID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysyncitem.FileID, "0");
             }
             else
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysycnitem.FileID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysyncitem.FileID, "0");
             }
             _inforelay.ApiCompleted += Menu_ShareCompleted;
         }
@@ -342,7 +342,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
         protected void MenuRename_click(object sender, RoutedEventArgs e)            //更改檔名或資料夾
         {
-            String[] newname = _comm.SplitReName(mysycnitem.FileName); 
+            String[] newname = _comm.SplitReName(mysyncitem.FileName); 
 
             var RenamePrompt = new InputPrompt
             {
@@ -367,15 +367,15 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                     if (!_verification.IsSpac(NewFolderName))
                     {
                         _Progress.ShowProgress("", 150, 5);
-                        if (mysycnitem.IsFolder)             //如果是資料夾
+                        if (mysyncitem.IsFolder)             //如果是資料夾
                         {
-                            _inforelay.FolderRename(_token.TokenString, _token.Id, mysycnitem.FileID, NewFolderName + renameext);
+                            _inforelay.FolderRename(_token.TokenString, _token.Id, mysyncitem.FileID, NewFolderName + renameext);
                             _inforelay.ApiCompleted += RenameFileFolder_ApiCompleted;
 
                         }
                         else
                         {
-                            _inforelay.FileRename(_token.TokenString, _token.Id, mysycnitem.FileID, NewFolderName + renameext);
+                            _inforelay.FileRename(_token.TokenString, _token.Id, mysyncitem.FileID, NewFolderName + renameext);
                             _inforelay.ApiCompleted += RenameFileFolder_ApiCompleted;
                         }
                     }
@@ -417,19 +417,19 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
         protected void MenuDelete_click(object sender, RoutedEventArgs e)            //刪除檔案或資料夾
         {
-            MessageBoxResult Result = MessageBox.Show(LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(LocalizedStrings.getString("dialog_delete_confirm"), this.mysycnitem.FileName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
+            MessageBoxResult Result = MessageBox.Show(LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(LocalizedStrings.getString("dialog_delete_confirm"), this.mysyncitem.FileName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
 
             if (Result == MessageBoxResult.OK)
             {
                 _Progress.ShowProgress("", 150, 5);
-                if (!mysycnitem.IsFolder)
+                if (!mysyncitem.IsFolder)
                 {
-                    _inforelay.FileRemove(_token.TokenString, _token.Id, mysycnitem.FileID);
+                    _inforelay.FileRemove(_token.TokenString, _token.Id, mysyncitem.FileID);
                     _inforelay.ApiCompleted += Menu_DeleteCompleted;
                 }
                 else
                 {
-                    _inforelay.FolderRemove(_token.TokenString, _token.Id, mysycnitem.FileID);
+                    _inforelay.FolderRemove(_token.TokenString, _token.Id, mysyncitem.FileID);
                     _inforelay.ApiCompleted += Menu_DeleteCompleted;
                 }
             }
@@ -462,13 +462,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
         protected void MenuGetShareCode_click(object sender, RoutedEventArgs e)      //取得ShareCode
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysycnitem.FileID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysyncitem.FileID, "0");
             }
             else
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysycnitem.FileID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysyncitem.FileID, "0");
             }
             _inforelay.ApiCompleted += Menu_SharecodeCompleted;
         }
@@ -578,7 +578,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                 if (entry.Count() != 0)             //判斷是否有資料
                 {
                     _pagetitle.ParentFolderID = "";
-                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
 
                     StarredList.ItemsSource = getfolder.LoadDataFile(entry);
 
@@ -588,14 +588,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                     if(folderCount != 0)
                     {
                         StarredList.ItemsSource = _Enumerable;
-                        _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                        _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                     }
                     else
                     {
                         List<StarredItem> statusContent = new List<StarredItem>();
                         statusContent.Add(new StarredItem { FileName = LocalizedStrings.getString("fool_proof_folder_empty") });
                         StarredList.ItemsSource = statusContent;
-                        _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                        _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                     }
 
                 }
@@ -646,7 +646,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
                 return;
             }
 
-            _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.POP);
+            _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.POP);
 
             _Progress.ShowProgress("", 30, 5);
 
@@ -689,7 +689,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
             {
                 _Progress.ShowProgress("Loading", 30, 5);
 
-                _pagetitle.GetNowTitle(_setLoginData.FileName, PageTitleNavigation.PAGEEVTNE.PUSH);
+                _pagetitle.GetNowTitle(_setLoginData.FileName, PageTitleNavigation.PAGEEVENT.PUSH);
                 OpenFolderBrowse(_setLoginData.FileID);
             }
             else if (musictype.Contains(_setLoginData.TypeStr.ToUpper()))               //如果是支援的音樂格式
@@ -764,12 +764,12 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
             _menu = (ContextMenu)sender;
             _menu.IsOpen = true;
 
-            mysycnitem = current.DataContext as StarredItem;
+            mysyncitem = current.DataContext as StarredItem;
 
             MenuItem menuitemStar = _menu.Items[0] as MenuItem;
             _menu.IsOpen = true;
 
-            if (mysycnitem.MarkID == "1")
+            if (mysyncitem.MarkID == "1")
             {
                 if (menuitemStar != null)
                 {

@@ -32,7 +32,7 @@ using AudioPlaybackAgent;
 using Microsoft.Xna.Framework.Media;
 using FenbeTec.ViewModels;
 using AWS.Lib;
-namespace FenbeTec.Views.FunctionView.HmoePageItem3 {
+namespace FenbeTec.Views.FunctionView.HomePageItem3 {
     public partial class RecentFile : PhoneApplicationPage {
         // Progress bar
         private UcProgressBar _Progress;

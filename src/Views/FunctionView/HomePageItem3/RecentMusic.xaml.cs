@@ -1,4 +1,4 @@
-namespace FenbeTec.Views.FunctionView.HmoePageItem3
+namespace FenbeTec.Views.FunctionView.HomePageItem3
 {
     using System;
     using System.Collections.Generic;

@@ -23,7 +23,7 @@ using System.IO;
 using System.Windows.Interop;
 using Com.Webstorage.Api.Http.Response;
 
-namespace FenbeTec.Views.FunctionView.HmoePageItem3
+namespace FenbeTec.Views.FunctionView.HomePageItem3
 {
     public partial class RecentPhoto : PhoneApplicationPage
     {
@@ -45,7 +45,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         SearchServer _SearchServer;
         Verification _verification = new Verification();
         ErrorCode _error = new ErrorCode();
-        SpaceListItem mysycnitem;
+        SpaceListItem mysyncitem;
         List<string> musictype = new List<string>();
         List<string> vediotype = new List<string>();
         List<string> filetype = new List<string>();
@@ -254,7 +254,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
             InputPrompt mssgbox = new InputPrompt
             {
                 Message = LocalizedStrings.getString("box_msg_rename_folder"),
-                Value = mysycnitem.FolderName,
+                Value = mysyncitem.FolderName,
                 IsCancelVisible = true
             };
             mssgbox.Completed += PopRenameCompleted;
@@ -269,7 +269,7 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
             {
                 if (!_verification.IsSpac(MyFileName))
                 {
-                    _inforelay.FileRename(_token.TokenString, _token.Id, mysycnitem.FolderID, MyFileName);
+                    _inforelay.FileRename(_token.TokenString, _token.Id, mysyncitem.FolderID, MyFileName);
                     _inforelay.ApiCompleted += new InfoRelay.ApiCompletedHandler(RenameFileFolder_ApiCompleted);
                 }
                 else
@@ -308,11 +308,11 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
                    (((ContextMenu)sender).DataContext) as ListBoxItem;
             menu = (ContextMenu)sender;
             menu.IsOpen = true;
-            this.mysycnitem = myitem.DataContext as SpaceListItem;
+            this.mysyncitem = myitem.DataContext as SpaceListItem;
 
             MenuItem _t = menu.Items[0] as MenuItem;
             menu.IsOpen = true;
-            if (mysycnitem.MarkID == "1")
+            if (mysyncitem.MarkID == "1")
             {
                 if (_t != null)
                 {
@@ -337,14 +337,14 @@ namespace FenbeTec.Views.FunctionView.HmoePageItem3
         protected void MenuAddStar_click(object sender, RoutedEventArgs e)//有標記
         {
             _Progress.ShowProgress("", 50, 5);
-            this._inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "1");
+            this._inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "1");
             this._inforelay.ApiCompleted += new InfoRelay.ApiCompletedHandler(Menu_ApiCompleted);
         }
 
         protected void MenuRemoveStar_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 50, 5);
-            this._inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "");
+            this._inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "");
             this._inforelay.ApiCompleted += new InfoRelay.ApiCompletedHandler(Menu_ApiCompleted);
         }
 

@@ -80,7 +80,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         PageTitleNavigation _pagetitle;
         InfoRelay _inforelay;
         private SharesViewModel getfolder = new SharesViewModel();
-        SpaceListItem mysycnitem;
+        SpaceListItem mysyncitem;
         private Verification _verification = new Verification();
         ContextMenu _menu;
 
@@ -115,7 +115,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             _pagetitle.OriginalFolderID = "";
             _pagetitle.ParentFolderID = "";
             _pagetitle.GetNowTitle(FenbeTec.Res.LocalizedStrings.getString("Share_MyShares"),
-                PageTitleNavigation.PAGEEVTNE.PUSH);
+                PageTitleNavigation.PAGEEVENT.PUSH);
             OpenFolder("");
             this.Loaded += new RoutedEventHandler(MainPage_Loaded);
         }
@@ -184,7 +184,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
                     {
                         _pagetitle.ParentFolderID = root.Element("parentfolder").Element("id").Value;
                     }
-                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                 }
                 else
                 {
@@ -198,7 +198,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
                         _pagetitle.ParentFolderID = root.Element("parentfolder").Element("id").Value;
                     }
                     SharedList.ItemsSource = SpaceItems;
-                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                 }
             }
             else
@@ -235,7 +235,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
                 if (fileitems.Count() != 0)
                 {
                     SharedList.ItemsSource = getfolder.LoadData(fileitems);
-                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                 }
                 else
                 {
@@ -245,7 +245,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
                         FolderName = FenbeTec.Res.LocalizedStrings.getString("fool_proof_folder_empty"),
                     });
                     SharedList.ItemsSource = SpaceItems;
-                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.PEEK);
+                    _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                 }
             }
             else
@@ -268,10 +268,10 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             ListBoxItem targetListBoxItem = ((ListBox)this.SharedList).ItemContainerGenerator.ContainerFromItem(((ContextMenu)sender).DataContext) as ListBoxItem;
             _menu = (ContextMenu)sender;
             _menu.IsOpen = true;
-            mysycnitem = targetListBoxItem.DataContext as SpaceListItem;
+            mysyncitem = targetListBoxItem.DataContext as SpaceListItem;
             MenuItem _menuitem = ((ContextMenu)_menu).Items[0] as MenuItem;
             _menu.IsOpen = true;
-            if (mysycnitem.MarkID == "1")
+            if (mysyncitem.MarkID == "1")
             {
                 if (_menuitem != null)
                 {
@@ -297,13 +297,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         protected void MenuAddStar_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "1");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "1");
             }
             else
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "1");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "1");
             }
             _inforelay.ApiCompleted += Menu_ApiCompleted;
         }
@@ -311,13 +311,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         protected void MenuRemoveStar_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "");
             }
             else
             {
-                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "");
+                _inforelay.FsentrySetEntryMark(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "");
             }
             _inforelay.ApiCompleted += Menu_ApiCompleted;
         }
@@ -355,19 +355,19 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         protected void MenuDelete_click(object sender, RoutedEventArgs e)
         {
             MessageBoxResult result = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("long_click_delete") + "\n" +
-                                                     string.Format(FenbeTec.Res.LocalizedStrings.getString("dialog_delete_confirm"), mysycnitem.FolderName),
+                                                     string.Format(FenbeTec.Res.LocalizedStrings.getString("dialog_delete_confirm"), mysyncitem.FolderName),
                 "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
             if (result == MessageBoxResult.OK)
             {
                 _Progress.ShowProgress("", 150, 5);
-                if (!mysycnitem.IsFolder)
+                if (!mysyncitem.IsFolder)
                 {
-                    _inforelay.FileRemove(_token.TokenString, _token.Id, mysycnitem.FolderID);
+                    _inforelay.FileRemove(_token.TokenString, _token.Id, mysyncitem.FolderID);
                     _inforelay.ApiCompleted += Menu_DeleteCompleted;
                 }
                 else
                 {
-                    _inforelay.FolderRemove(_token.TokenString, _token.Id, mysycnitem.FolderID);
+                    _inforelay.FolderRemove(_token.TokenString, _token.Id, mysyncitem.FolderID);
                     _inforelay.ApiCompleted += Menu_DeleteCompleted;
                 }
             }
@@ -375,7 +375,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
 
         protected void MenuRename_click(object sender, RoutedEventArgs e)
         {
-            var name = _comm.SplitReName(mysycnitem.FolderName);
+            var name = _comm.SplitReName(mysyncitem.FolderName);
             InputPrompt prompt = new InputPrompt
             {
                 Message = FenbeTec.Res.LocalizedStrings.getString("box_msg_rename_folder"),
@@ -399,14 +399,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
                 if (!_verification.IsSpac(pop_name))
                 {
                     _Progress.ShowProgress("", 150, 5);
-                    if (mysycnitem.IsFolder)
+                    if (mysyncitem.IsFolder)
                     {
-                        _inforelay.FolderRename(_token.TokenString, _token.Id, mysycnitem.FolderID, pop_name + renameext);
+                        _inforelay.FolderRename(_token.TokenString, _token.Id, mysyncitem.FolderID, pop_name + renameext);
                         _inforelay.ApiCompleted += RenameFileFolder_ApiCompleted;
                     }
                     else
                     {
-                        _inforelay.FileRename(_token.TokenString, _token.Id, mysycnitem.FolderID, pop_name + renameext);
+                        _inforelay.FileRename(_token.TokenString, _token.Id, mysyncitem.FolderID, pop_name + renameext);
                         _inforelay.ApiCompleted += RenameFileFolder_ApiCompleted;
                     }
                 }
@@ -470,13 +470,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         protected void MenuShare_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "0");
             }
             else
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "0");
             }
             _inforelay.ApiCompleted += Menu_ShareCompleted;
         }
@@ -507,13 +507,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         protected void MenuGetShareCode_click(object sender, RoutedEventArgs e)
         {
             _Progress.ShowProgress("", 150, 5);
-            if (mysycnitem.IsFolder)
+            if (mysyncitem.IsFolder)
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, true, mysyncitem.FolderID, "0");
             }
             else
             {
-                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysycnitem.FolderID, "0");
+                _inforelay.FsentryGetSharecode(_token.TokenString, _token.Id, false, mysyncitem.FolderID, "0");
             }
             _inforelay.ApiCompleted += Menu_SharecodeCompleted;
         }
@@ -542,7 +542,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         }
         private void MenuUnshare_click(object sender, RoutedEventArgs e)
         {
-            _inforelay.FsentryDeleteSharecode(_token.TokenString, _token.Id, mysycnitem.IsFolder, mysycnitem.FolderID);
+            _inforelay.FsentryDeleteSharecode(_token.TokenString, _token.Id, mysyncitem.IsFolder, mysyncitem.FolderID);
             _inforelay.ApiCompleted += MenuUnshare_ApiCompleted;
         }
         private void MenuUnshare_ApiCompleted(object sender, DownloadStringCompletedEventArgs e)
@@ -576,7 +576,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             }
             else
             {
-                _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVTNE.POP);
+                _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.POP);
                 _Progress.ShowProgress("", 30, 5);
                 if (_pagetitle.PageTitlestack.Count() != 0)
                 {
@@ -660,7 +660,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             if (item.TypeStr.ToUpper().Equals("FOLDER"))
             {
                 _Progress.ShowProgress("Loading", 30, 5);
-                _pagetitle.GetNowTitle(item.FolderName, PageTitleNavigation.PAGEEVTNE.PUSH);
+                _pagetitle.GetNowTitle(item.FolderName, PageTitleNavigation.PAGEEVENT.PUSH);
                 OpenFolderBrowse(item.FolderID);
             }
             else if (musictype.Contains(item.TypeStr.ToUpper()))
