@@ -28,21 +28,20 @@ namespace FenbeTec
             Items.Clear();
             foreach (XElement sitem in syncdata)
             {
-                string temp1 = sitem.Element("display").Value;
-                byte[] bytes = System.Convert.FromBase64String(temp1);
+                byte[] bytes = System.Convert.FromBase64String(sitem.Element("display").Value);
                 String strView = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 
-                String download_Url = "";
+                String markUrl = "";
 
-                CommonFactory mpm = new CommonFactory();
+                CommonFactory commfactory = new CommonFactory();
 
                 if (sitem.Element("markid").Value == "1")
                 {
-                    download_Url = "/FenbeTec;component/Images/icon_star_on.png";
+                    markUrl = "/FenbeTec;component/Images/icon_star_on.png";
                 }
                 else
                 {
-                    download_Url = "/FenbeTec;component/Images/icon_star_off.png";
+                    markUrl = "/FenbeTec;component/Images/icon_star_off.png";
                 }
                 if (sitem.Name.LocalName.Equals("folder"))
                 {
@@ -50,11 +49,11 @@ namespace FenbeTec
                     {
                         FolderID = sitem.Element("id").Value,
                         CreateDate = Convert.ToDateTime(sitem.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
-                        Size = mpm.ConvertSize(Convert.ToDecimal(sitem.Element("treesize").Value)),
+                        Size = commfactory.ConvertSize(Convert.ToDecimal(sitem.Element("treesize").Value)),
                         FolderName = Encoding.UTF8.GetString(bytes, 0, bytes.Length),
                         TypeStr = "FOLDER",
                         TypeUrl = "/FenbeTec;component/Images/icon_folder.png",
-                        MarkUrl = download_Url,
+                        MarkUrl = markUrl,
                         MarkID = sitem.Element("markid").Value,
                         IsFolder = true
 
@@ -62,18 +61,18 @@ namespace FenbeTec
                 }
                 else
                 {
-                    List<string> newstr = mpm.chkSnycType(Encoding.UTF8.GetString(bytes, 0, bytes.Length));
+                    List<string> filetype = commfactory.chkSnycType(Encoding.UTF8.GetString(bytes, 0, bytes.Length));
                     double _fileSize = Convert.ToDouble(sitem.Element("size").Value) / 1024;
 
                     Items.Add(new SpaceListItem()
                     {
                         FolderID = sitem.Element("id").Value,
                         CreateDate = Convert.ToDateTime(sitem.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
-                        Size = mpm.ConvertSize(Convert.ToDecimal(sitem.Element("size").Value)),
+                        Size = commfactory.ConvertSize(Convert.ToDecimal(sitem.Element("size").Value)),
                         FolderName = Encoding.UTF8.GetString(bytes, 0, bytes.Length),
-                        TypeStr = newstr[0],
-                        TypeUrl = newstr[1],
-                        MarkUrl = download_Url,
+                        TypeStr = filetype[0],
+                        TypeUrl = filetype[1],
+                        MarkUrl = markUrl,
                         MarkID = sitem.Element("markid").Value,
                         IsFolder = false
 
