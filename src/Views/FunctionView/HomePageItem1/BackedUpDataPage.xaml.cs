@@ -85,9 +85,9 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         private void OpenFolder(string Folder)
         {
 
-            Com.Webstorage.Api.InfoRelay _inforelay = new Com.Webstorage.Api.InfoRelay("https://" + _token.Inforelay);
-            _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(ir_ApiCompleted);
-            _inforelay.FolderBrowse(_token.TokenString, _token.Id, Folder, 1, (Application.Current as FenbeTec.App).App_SettingFileSort, 1);
+            Com.Webstorage.Api.InfoRelay ir = new Com.Webstorage.Api.InfoRelay("https://" + _token.Inforelay);
+            ir.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(ir_ApiCompleted);
+            ir.FolderBrowse(_token.TokenString, _token.Id, Folder, 1, (Application.Current as FenbeTec.App).App_SettingFileSort, 1);
 
             this._pagetitle.NowFolderID = Folder;
         }
