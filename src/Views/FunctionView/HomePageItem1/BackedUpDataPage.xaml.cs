@@ -238,7 +238,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             ListBoxItem item = BackUpList.ItemContainerGenerator.ContainerFromItem((sender as ContextMenu).DataContext) as ListBoxItem;
             _menu = (ContextMenu)sender;
             _menu.IsOpen = true;
-            mysyncitem = (item as ListBoxItem).DataContext as SpaceListItem;
+            mysyncitem = item.DataContext as SpaceListItem;
             MenuItem mi = _menu.Items[0] as MenuItem;
             _menu.IsOpen = true;
 
@@ -423,8 +423,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             {
                 return;
             }
-            SpaceListItem currentitem = new SpaceListItem();
-            currentitem = e.AddedItems[0] as SpaceListItem;
+            SpaceListItem currentitem = e.AddedItems[0] as SpaceListItem;
             if ((currentitem.TypeStr.ToUpper()).Equals("FOLDER"))
             {
                 _pagetitle.GetNowTitle(currentitem.FolderName, PageTitleNavigation.PAGEEVENT.PUSH);
