@@ -48,7 +48,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         private InfoRelay _inforelay;
         private SpaceListItem mysyncitem;
         private ContextMenu menu;
-        private bool count;
+        private bool _loadingnextpage;
         MessagePrompt messagePrompt;
         private System.IO.Stream ChoosePhoto;
         private int _NextPage = 1;
@@ -102,7 +102,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
 
                 if (scroll >= max - 10)
                 {
-                    if (!count)
+                    if (!_loadingnextpage)
                     {
                         if (_hasnextpage)
                         {
@@ -111,7 +111,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
 
 
                     }
-                    count = true;
+                    _loadingnextpage = true;
                 }
             }
         }
@@ -771,7 +771,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                     }
                     _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(Offset_ir_ApiCompleted);
                     _Progress.HideProgress();
-                    count = false;
+                    _loadingnextpage = false;
 
 
                 }
