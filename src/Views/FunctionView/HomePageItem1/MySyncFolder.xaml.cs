@@ -422,14 +422,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                     PhoneApplicationService.Current.State.Remove("NowFolderRoot");
                 if (!string.IsNullOrEmpty(_pagetitle.NowFolderID))
                     PhoneApplicationService.Current.State.Add("NowFolderRoot", _pagetitle.NowFolderID);
-                BitmapImage data1 = new BitmapImage();
-                data1.UriSource = new Uri("Images/appbar/appbar.close.rest.png", UriKind.Relative);
+                BitmapImage closeIcon = new BitmapImage();
+                closeIcon.UriSource = new Uri("Images/appbar/appbar.close.rest.png", UriKind.Relative);
 
                 messagePrompt.ActionPopUpButtons.Clear();
                 RoundButton hide = new RoundButton();
                 hide.Content = "Hide";
                 hide.Visibility = Visibility.Collapsed;
-                hide.ImageSource = data1;
+                hide.ImageSource = closeIcon;
                 messagePrompt.ActionPopUpButtons.Add(hide);
                 messagePrompt.Show();
         }
