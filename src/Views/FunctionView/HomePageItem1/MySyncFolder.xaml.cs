@@ -681,12 +681,12 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                         IEnumerable<XElement> page = from c in result.Descendants()
                                                      where c.Name == "page"
                                                      select c;
-                        foreach (XElement pageaa in page)
+                        foreach (XElement pageinfo in page)
                         {
-                            if (pageaa.Element("hasnextpage").Value.ToString() == "1")
+                            if (pageinfo.Element("hasnextpage").Value.ToString() == "1")
                             {
                                 _hasnextpage = true;
-                                _NextPage = int.Parse(pageaa.Element("pageno").Value.ToString());
+                                _NextPage = int.Parse(pageinfo.Element("pageno").Value.ToString());
                                 _NextPage++;
                             }
                             else
@@ -735,7 +735,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                                 else
                                 {
                                     List<string> snyctype = commf.chkSnycType(UTF8Encoding.UTF8.GetString(tBase64, 0, tBase64.Length));
-                                    double ThreeASize = Convert.ToDouble(item.Element("size").Value) / 1024.0;
+                                    double sizeKB = Convert.ToDouble(item.Element("size").Value) / 1024.0;
                                     ViewModel.Items.Add(new SpaceListItem()
                                     {
                                         FolderID = item.Element("id").Value,
