@@ -870,12 +870,12 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                     }
                     else
                     {
-                        List<SpaceListItem> comitemm = new List<SpaceListItem>();
-                        comitemm.Add(new SpaceListItem
+                        List<SpaceListItem> emptylist = new List<SpaceListItem>();
+                        emptylist.Add(new SpaceListItem
                         {
                             FolderName = LocalizedStrings.getString("fool_proof_folder_empty")
                         });
-                        MySyncFolderList.ItemsSource = comitemm;
+                        MySyncFolderList.ItemsSource = emptylist;
                         _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                         _pagetitle.ParentFolderID = doc.Element("parentfolder").Element("id").Value;
                     }
