@@ -992,20 +992,20 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
 
 
 
-            MenuItem mitreadd = menu.Items[0] as MenuItem;
+            MenuItem staritem = menu.Items[0] as MenuItem;
 
             menu.IsOpen = true;
             if (mysyncitem.MarkID == "1")
             {
-                if (mitreadd != null) mitreadd.Click -= new RoutedEventHandler(MenuRemoveStar_click);
-                mitreadd.Header = FenbeTec.Res.LocalizedStrings.getString("long_click_remove_star");
-                mitreadd.Click += new RoutedEventHandler(MenuRemoveStar_click);
+                if (staritem != null) staritem.Click -= new RoutedEventHandler(MenuRemoveStar_click);
+                staritem.Header = FenbeTec.Res.LocalizedStrings.getString("long_click_remove_star");
+                staritem.Click += new RoutedEventHandler(MenuRemoveStar_click);
 
             }
             else
             {
-                if (mitreadd != null) mitreadd.Click -= new RoutedEventHandler(MenuAddStar_click);
-                mitreadd.Click += new RoutedEventHandler(MenuAddStar_click);
+                if (staritem != null) staritem.Click -= new RoutedEventHandler(MenuAddStar_click);
+                staritem.Click += new RoutedEventHandler(MenuAddStar_click);
             }
 
 
