@@ -30,8 +30,7 @@ namespace FenbeTec
             foreach (XElement entry in adddata)
             {
                 string DecodeName = entry.Element("display").Value;
-                byte[] temp = Convert.FromBase64String(DecodeName);
-                Encoding.UTF8.GetString(temp, 0, temp.Length);
+                byte[] bytes = Convert.FromBase64String(DecodeName);
 
                 string MarkIconUrl = "";
                 CommonFactory commfactory = new CommonFactory();
@@ -50,7 +49,7 @@ namespace FenbeTec
                         FolderID = entry.Element("id").Value,
                         CreateDate = Convert.ToDateTime(entry.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
                         Size = commfactory.ConvertSize(Convert.ToDecimal(entry.Element("treesize").Value)),
-                        FolderName = Encoding.UTF8.GetString(temp, 0, temp.Length),
+                        FolderName = Encoding.UTF8.GetString(bytes, 0, bytes.Length),
                         TypeStr = "FOLDER",
                         TypeUrl = "/FenbeTec;component/Images/icon_folder.png",
                         MarkUrl = MarkIconUrl,
@@ -70,8 +69,7 @@ namespace FenbeTec
             foreach (XElement entry in syncdata)
             {
                 string DecodeName = entry.Element("display").Value;
-                byte[] temp = Convert.FromBase64String(DecodeName);
-                Encoding.UTF8.GetString(temp, 0, temp.Length);
+                byte[] bytes = Convert.FromBase64String(DecodeName);
                 string MarkIconUrl = "";
                 CommonFactory commfactory = new CommonFactory();
                 if (entry.Element("markid").Value == "1")
@@ -89,7 +87,7 @@ namespace FenbeTec
                         FolderID = entry.Element("id").Value,
                         CreateDate = Convert.ToDateTime(entry.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
                         Size = commfactory.ConvertSize(Convert.ToDecimal(entry.Element("treesize").Value)),
-                        FolderName = Encoding.UTF8.GetString(temp, 0, temp.Length),
+                        FolderName = Encoding.UTF8.GetString(bytes, 0, bytes.Length),
                         TypeStr = "FOLDER",
                         TypeUrl = "/FenbeTec;component/Images/icon_folder.png",
                         MarkUrl = MarkIconUrl,
@@ -99,14 +97,14 @@ namespace FenbeTec
                 }
                 else
                 {
-                    List<string> filetype = commfactory.chkSnycType(Encoding.UTF8.GetString(temp, 0, temp.Length));
+                    List<string> filetype = commfactory.chkSnycType(Encoding.UTF8.GetString(bytes, 0, bytes.Length));
                     Double sizedouble = Convert.ToDouble(entry.Element("size").Value) / 1024;
                     this.Items.Add(new SpaceListItem()
                     {
                         FolderID = entry.Element("id").Value,
                         CreateDate = Convert.ToDateTime(entry.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
                         Size = commfactory.ConvertSize(Convert.ToDecimal(entry.Element("size").Value)),
-                        FolderName = Encoding.UTF8.GetString(temp, 0, temp.Length),
+                        FolderName = Encoding.UTF8.GetString(bytes, 0, bytes.Length),
                         TypeStr = filetype[0],
                         TypeUrl = filetype[1],
                         MarkUrl = MarkIconUrl,
