@@ -85,9 +85,9 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         private void OpenFolder(string Folder)
         {
 
-            Com.Webstorage.Api.InfoRelay _inforelay = new Com.Webstorage.Api.InfoRelay("https://" + _token.Inforelay);
-            _inforelay.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(ir_ApiCompleted);
-            _inforelay.FolderBrowse(_token.TokenString, _token.Id, Folder, 1, (Application.Current as FenbeTec.App).App_SettingFileSort, 1);
+            Com.Webstorage.Api.InfoRelay ir = new Com.Webstorage.Api.InfoRelay("https://" + _token.Inforelay);
+            ir.ApiCompleted += new Com.Webstorage.Api.BaseApi.ApiCompletedHandler(ir_ApiCompleted);
+            ir.FolderBrowse(_token.TokenString, _token.Id, Folder, 1, (Application.Current as FenbeTec.App).App_SettingFileSort, 1);
 
             this._pagetitle.NowFolderID = Folder;
         }
@@ -238,7 +238,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             ListBoxItem item = BackUpList.ItemContainerGenerator.ContainerFromItem((sender as ContextMenu).DataContext) as ListBoxItem;
             _menu = (ContextMenu)sender;
             _menu.IsOpen = true;
-            mysyncitem = (item as ListBoxItem).DataContext as SpaceListItem;
+            mysyncitem = item.DataContext as SpaceListItem;
             MenuItem mi = _menu.Items[0] as MenuItem;
             _menu.IsOpen = true;
 
@@ -423,8 +423,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             {
                 return;
             }
-            SpaceListItem currentitem = new SpaceListItem();
-            currentitem = e.AddedItems[0] as SpaceListItem;
+            SpaceListItem currentitem = e.AddedItems[0] as SpaceListItem;
             if ((currentitem.TypeStr.ToUpper()).Equals("FOLDER"))
             {
                 _pagetitle.GetNowTitle(currentitem.FolderName, PageTitleNavigation.PAGEEVENT.PUSH);

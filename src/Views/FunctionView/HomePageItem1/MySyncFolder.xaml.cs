@@ -48,7 +48,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
         private InfoRelay _inforelay;
         private SpaceListItem mysyncitem;
         private ContextMenu menu;
-        private bool count;
+        private bool _loadingnextpage;
         MessagePrompt messagePrompt;
         private System.IO.Stream ChoosePhoto;
         private int _NextPage = 1;
@@ -102,7 +102,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
 
                 if (scroll >= max - 10)
                 {
-                    if (!count)
+                    if (!_loadingnextpage)
                     {
                         if (_hasnextpage)
                         {
@@ -111,7 +111,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
 
 
                     }
-                    count = true;
+                    _loadingnextpage = true;
                 }
             }
         }
@@ -422,14 +422,14 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                     PhoneApplicationService.Current.State.Remove("NowFolderRoot");
                 if (!string.IsNullOrEmpty(_pagetitle.NowFolderID))
                     PhoneApplicationService.Current.State.Add("NowFolderRoot", _pagetitle.NowFolderID);
-                BitmapImage data1 = new BitmapImage();
-                data1.UriSource = new Uri("Images/appbar/appbar.close.rest.png", UriKind.Relative);
+                BitmapImage closeIcon = new BitmapImage();
+                closeIcon.UriSource = new Uri("Images/appbar/appbar.close.rest.png", UriKind.Relative);
 
                 messagePrompt.ActionPopUpButtons.Clear();
                 RoundButton hide = new RoundButton();
                 hide.Content = "Hide";
                 hide.Visibility = Visibility.Collapsed;
-                hide.ImageSource = data1;
+                hide.ImageSource = closeIcon;
                 messagePrompt.ActionPopUpButtons.Add(hide);
                 messagePrompt.Show();
         }
@@ -681,12 +681,12 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                         IEnumerable<XElement> page = from c in result.Descendants()
                                                      where c.Name == "page"
                                                      select c;
-                        foreach (XElement pageaa in page)
+                        foreach (XElement pageinfo in page)
                         {
-                            if (pageaa.Element("hasnextpage").Value.ToString() == "1")
+                            if (pageinfo.Element("hasnextpage").Value.ToString() == "1")
                             {
                                 _hasnextpage = true;
-                                _NextPage = int.Parse(pageaa.Element("pageno").Value.ToString());
+                                _NextPage = int.Parse(pageinfo.Element("pageno").Value.ToString());
                                 _NextPage++;
                             }
                             else
@@ -735,7 +735,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                                 else
                                 {
                                     List<string> snyctype = commf.chkSnycType(UTF8Encoding.UTF8.GetString(tBase64, 0, tBase64.Length));
-                                    double ThreeASize = Convert.ToDouble(item.Element("size").Value) / 1024.0;
+                                    double sizeKB = Convert.ToDouble(item.Element("size").Value) / 1024.0;
                                     ViewModel.Items.Add(new SpaceListItem()
                                     {
                                         FolderID = item.Element("id").Value,
@@ -771,7 +771,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                     }
                     _inforelay.ApiCompleted -= new InfoRelay.ApiCompletedHandler(Offset_ir_ApiCompleted);
                     _Progress.HideProgress();
-                    count = false;
+                    _loadingnextpage = false;
 
 
                 }
@@ -870,12 +870,12 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                     }
                     else
                     {
-                        List<SpaceListItem> comitemm = new List<SpaceListItem>();
-                        comitemm.Add(new SpaceListItem
+                        List<SpaceListItem> emptylist = new List<SpaceListItem>();
+                        emptylist.Add(new SpaceListItem
                         {
                             FolderName = LocalizedStrings.getString("fool_proof_folder_empty")
                         });
-                        MySyncFolderList.ItemsSource = comitemm;
+                        MySyncFolderList.ItemsSource = emptylist;
                         _pagetitle.GetNowTitle("", PageTitleNavigation.PAGEEVENT.PEEK);
                         _pagetitle.ParentFolderID = doc.Element("parentfolder").Element("id").Value;
                     }
@@ -992,20 +992,20 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
 
 
 
-            MenuItem mitreadd = menu.Items[0] as MenuItem;
+            MenuItem staritem = menu.Items[0] as MenuItem;
 
             menu.IsOpen = true;
             if (mysyncitem.MarkID == "1")
             {
-                if (mitreadd != null) mitreadd.Click -= new RoutedEventHandler(MenuRemoveStar_click);
-                mitreadd.Header = FenbeTec.Res.LocalizedStrings.getString("long_click_remove_star");
-                mitreadd.Click += new RoutedEventHandler(MenuRemoveStar_click);
+                if (staritem != null) staritem.Click -= new RoutedEventHandler(MenuRemoveStar_click);
+                staritem.Header = FenbeTec.Res.LocalizedStrings.getString("long_click_remove_star");
+                staritem.Click += new RoutedEventHandler(MenuRemoveStar_click);
 
             }
             else
             {
-                if (mitreadd != null) mitreadd.Click -= new RoutedEventHandler(MenuAddStar_click);
-                mitreadd.Click += new RoutedEventHandler(MenuAddStar_click);
+                if (staritem != null) staritem.Click -= new RoutedEventHandler(MenuAddStar_click);
+                staritem.Click += new RoutedEventHandler(MenuAddStar_click);
             }
 
 
