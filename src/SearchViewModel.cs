@@ -23,7 +23,7 @@ namespace FenbeTec
             get;
             private set;
         }
-        private Com.Webstorage.Api.SearchServer _inforelay;
+        private Com.Webstorage.Api.SearchServer _searchserver;
         public FenbeTec.Model.Token _Token { get; set; }
         SpaceListItem _spacelistitem;
         const string TP_DOCS = " html htm xml xls ppt doc xlsx pptx docx odt ods odp pdf epub rtf txt";
