@@ -64,9 +64,9 @@ namespace FenbeTec
             Items.Clear();
             foreach (XElement folder in syncdata)
             {
-                string creatdate = folder.Element("display").Value.Replace(" ", "+");
-                byte[] creatdate_b64 = Convert.FromBase64String(creatdate);
-                string displayName = System.Text.Encoding.UTF8.GetString(creatdate_b64, 0, creatdate_b64.Length);
+                string display = folder.Element("display").Value.Replace(" ", "+");
+                byte[] displayBytes = Convert.FromBase64String(display);
+                string displayName = System.Text.Encoding.UTF8.GetString(displayBytes, 0, displayBytes.Length);
                 string response = "";
                 CommonFactory comm = new CommonFactory();
                 if (folder.Element("markid").Value == "1")
@@ -77,7 +77,7 @@ namespace FenbeTec
                 {
                     response = "/FenbeTec;component/Images/icon_star_off.png";
                 }
-                List<string> folderLevel = comm.chkSnycType(System.Text.Encoding.UTF8.GetString(creatdate_b64, 0, creatdate_b64.Length));
+                List<string> folderLevel = comm.chkSnycType(System.Text.Encoding.UTF8.GetString(displayBytes, 0, displayBytes.Length));
                 double filesize = System.Convert.ToDouble(folder.Element("size").Value);
                 filesize = filesize / 1024;
                 SavedSearchEntity _entity = new SavedSearchEntity(displayName);
@@ -122,9 +122,9 @@ namespace FenbeTec
             Items.Clear();
             foreach (XElement folder in syncdata)
             {
-                string creatdate = folder.Element("display").Value;
-                byte[] creatdate_b64 = Convert.FromBase64String(creatdate);
-                string displayName = System.Text.Encoding.UTF8.GetString(creatdate_b64, 0, creatdate_b64.Length);
+                string display = folder.Element("display").Value;
+                byte[] displayBytes = Convert.FromBase64String(display);
+                string displayName = System.Text.Encoding.UTF8.GetString(displayBytes, 0, displayBytes.Length);
 
                 string response = "";
                 CommonFactory comm = new CommonFactory();
@@ -143,7 +143,7 @@ namespace FenbeTec
                         FolderID = folder.Element("id").Value,
                         CreateDate = System.Convert.ToDateTime(folder.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
                         Size = comm.ConvertSize(System.Convert.ToDecimal(folder.Element("treesize").Value)),
-                        FolderName = System.Text.Encoding.UTF8.GetString(creatdate_b64, 0, creatdate_b64.Length),
+                        FolderName = System.Text.Encoding.UTF8.GetString(displayBytes, 0, displayBytes.Length),
                         TypeStr = "FOLDER",
                         TypeUrl = "/FenbeTec;component/Images/icon_folder.png",
                         MarkUrl = response,
@@ -153,7 +153,7 @@ namespace FenbeTec
                 }
                 else
                 {
-                    List<string> folderLevel = comm.chkSnycType(System.Text.Encoding.UTF8.GetString(creatdate_b64, 0, creatdate_b64.Length));
+                    List<string> folderLevel = comm.chkSnycType(System.Text.Encoding.UTF8.GetString(displayBytes, 0, displayBytes.Length));
                     double filesize = System.Convert.ToDouble(folder.Element("size").Value);
                     filesize = filesize / 1024;
                     Items.Add(new SpaceListItem()
@@ -161,7 +161,7 @@ namespace FenbeTec
                         FolderID = folder.Element("id").Value,
                         CreateDate = System.Convert.ToDateTime(folder.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
                         Size = comm.ConvertSize(System.Convert.ToDecimal(folder.Element("size").Value)),
-                        FolderName = System.Text.Encoding.UTF8.GetString(creatdate_b64, 0, creatdate_b64.Length),
+                        FolderName = System.Text.Encoding.UTF8.GetString(displayBytes, 0, displayBytes.Length),
                         TypeStr = folderLevel[0],
                         TypeUrl = folderLevel[1],
                         MarkUrl = response,
