@@ -81,27 +81,27 @@ namespace FenbeTec
                 double filesize = System.Convert.ToDouble(folder.Element("size").Value);
                 filesize = filesize / 1024;
                 SavedSearchEntity _entity = new SavedSearchEntity(displayName);
-                string Re = "";
+                string kindText = "";
                 if (_entity.IsMusic)
                 {
-                    Re += LocalizedStrings.getString("Search_Music");
+                    kindText += LocalizedStrings.getString("Search_Music");
                 }
                 else if (_entity.IsPics)
                 {
-                    Re += LocalizedStrings.getString("Search_Picture");
+                    kindText += LocalizedStrings.getString("Search_Picture");
                 }
                 else if (_entity.IsVideo)
                 {
-                    Re += LocalizedStrings.getString("Search_Video");
+                    kindText += LocalizedStrings.getString("Search_Video");
                 }
                 else if (_entity.IsDoc)
                 {
-                    Re += LocalizedStrings.getString("Search_Doc");
+                    kindText += LocalizedStrings.getString("Search_Doc");
                 }
                 Items.Add(new SpaceListItem()
                 {
                     FolderID = folder.Element("id").Value,
-                    CreateDate = Re,
+                    CreateDate = kindText,
                     Size = comm.ConvertSize(System.Convert.ToDecimal(folder.Element("size").Value)),
                     FolderName = _entity.Name,
                     TypeStr = folderLevel[0],
