@@ -629,14 +629,14 @@ namespace FenbeTec.Views.FunctionView
             else if (vediotype.Contains(itemSelected.TypeStr.ToUpper()))
             {
                 //影片
-                String MusicUrl = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=YOUR_SERVICE_ID" +
+                String VideoUrl = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=YOUR_SERVICE_ID" +
                                 "&fi=" + itemSelected.FolderID + "&pv=1";
 
-                MediaPlayerLauncher mediaPlayerLauncher1 = new MediaPlayerLauncher();
-                mediaPlayerLauncher1.Media = new Uri(MusicUrl, UriKind.Absolute);
-                mediaPlayerLauncher1.Location = MediaLocationType.Data;
-                mediaPlayerLauncher1.Controls = MediaPlaybackControls.All;
-                mediaPlayerLauncher1.Show();
+                MediaPlayerLauncher media = new MediaPlayerLauncher();
+                media.Media = new Uri(VideoUrl, UriKind.Absolute);
+                media.Location = MediaLocationType.Data;
+                media.Controls = MediaPlaybackControls.All;
+                media.Show();
             }
             else if (filetype.Contains(itemSelected.TypeStr.ToUpper()))
             {
