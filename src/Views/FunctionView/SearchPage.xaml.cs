@@ -211,7 +211,6 @@ namespace FenbeTec.Views.FunctionView
             menu = (ContextMenu)sender;
             menu.IsOpen = true;
             mysyncitem = result.DataContext as SpaceListItem;
-            var target = menu.Items[0];
             menu.IsOpen = true;
         }
         private void contexmenu_Closed(object sender, RoutedEventArgs e)
@@ -235,8 +234,7 @@ namespace FenbeTec.Views.FunctionView
             }
             else
             {
-                string status = root.Element("status").Value;
-                switch (status)
+                switch (root.Element("status").Value)
                 {
                     case "2":
                         MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("Login_AuthIdFail"));
