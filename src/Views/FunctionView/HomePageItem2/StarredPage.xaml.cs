@@ -677,24 +677,24 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
             if (StarredList.SelectedIndex == -1)
                 return;
 
-            StarredItem _setLoginData = e.AddedItems[0] as StarredItem;
-            if (_setLoginData.TypeStr == null)                                          //空清單的提示列
+            StarredItem selectedItem = e.AddedItems[0] as StarredItem;
+            if (selectedItem.TypeStr == null)                                           //空清單的提示列
             {
                 StarredList.SelectedIndex = -1;
                 return;
             }
-            _NowFolderRootName = _setLoginData.FileName;
+            _NowFolderRootName = selectedItem.FileName;
 
-            if (_setLoginData.TypeStr.ToUpper().Equals("FOLDER"))
+            if (selectedItem.TypeStr.ToUpper().Equals("FOLDER"))
             {
                 _Progress.ShowProgress("Loading", 30, 5);
 
-                _pagetitle.GetNowTitle(_setLoginData.FileName, PageTitleNavigation.PAGEEVENT.PUSH);
-                OpenFolderBrowse(_setLoginData.FileID);
+                _pagetitle.GetNowTitle(selectedItem.FileName, PageTitleNavigation.PAGEEVENT.PUSH);
+                OpenFolderBrowse(selectedItem.FileID);
             }
-            else if (musictype.Contains(_setLoginData.TypeStr.ToUpper()))               //如果是支援的音樂格式
+            else if (musictype.Contains(selectedItem.TypeStr.ToUpper()))                //如果是支援的音樂格式
             {
-                String PlayURL = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER&fi=" + _setLoginData.FileID + "&pv=1";
+                String PlayURL = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER&fi=" + selectedItem.FileID + "&pv=1";
                 MediaPlayerLauncher mlaunch = new MediaPlayerLauncher();
 
                 mlaunch.Media = new Uri(PlayURL, UriKind.Absolute);
@@ -703,13 +703,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
                 mlaunch.Show();
             }
-            else if (imagetype.Contains(_setLoginData.TypeStr.ToUpper()))               //如果是支援的影像格式
+            else if (imagetype.Contains(selectedItem.TypeStr.ToUpper()))                //如果是支援的影像格式
             {
                 NavigationService.Navigate(new Uri("/Views/FunctionView/PhotoViewer.xaml", UriKind.Relative));
             }
-            else if (vediotype.Contains(_setLoginData.TypeStr.ToUpper()))               //如果是支援的視訊格式
+            else if (vediotype.Contains(selectedItem.TypeStr.ToUpper()))                //如果是支援的視訊格式
             {
-                String PlayURL = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER&fi=" + _setLoginData.FileID + "&pv=1";
+                String PlayURL = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER&fi=" + selectedItem.FileID + "&pv=1";
                 MediaPlayerLauncher mlaunch = new MediaPlayerLauncher();
 
                 mlaunch.Media = new Uri(PlayURL, UriKind.Absolute);
@@ -718,9 +718,9 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
 
                 mlaunch.Show();
             }
-            else if (filetype.Contains(_setLoginData.TypeStr.ToUpper()))                //如果是支援的文件格式
+            else if (filetype.Contains(selectedItem.TypeStr.ToUpper()))                 //如果是支援的文件格式
             {
-                String PlayURL = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER&fi=" + _setLoginData.FileID + "&pv=1";
+                String PlayURL = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER&fi=" + selectedItem.FileID + "&pv=1";
                 WebBrowserTask webBrowserTask = new WebBrowserTask();
                 webBrowserTask.Uri = new Uri(PlayURL, UriKind.Absolute);
                 webBrowserTask.Show();
@@ -741,7 +741,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
             {
                 PhoneApplicationService.Current.State.Remove("FolderID");
             }
-            PhoneApplicationService.Current.State.Add("FolderID", _setLoginData.FileID);  //fileID
+            PhoneApplicationService.Current.State.Add("FolderID", selectedItem.FileID);  //fileID
 
             StarredList.SelectedIndex = -1;                                             //清除listBox Select的index
         }
