@@ -29,15 +29,15 @@ namespace FenbeTec
 
 	        public IEnumerable LoadDataFile(IEnumerable syncdata)
         	{
-            		foreach (XElement foo in syncdata)
+            		foreach (XElement entry in syncdata)
             		{
                 		string gmarks = "";
                 		string gmarkType = "";
                 		CommonFactory comm = new CommonFactory();
 
-				if (foo.Element("marks") != null)
+				if (entry.Element("marks") != null)
 				{
-					gmarks = foo.Element("marks").Value;
+					gmarks = entry.Element("marks").Value;
 					gmarkType = "/FenbeTec;component/Images/icon_star_on.png";
 				}
 				else
@@ -45,17 +45,17 @@ namespace FenbeTec
 					gmarks = "0";
 					gmarkType = "/FenbeTec;component/Images/icon_star_off.png";
 				}
-                		List<string> t = comm.chkSnycType(foo.Element("rawentryname").Value);
-                		string gtime = foo.Element("time").Value;
+                		List<string> t = comm.chkSnycType(entry.Element("rawentryname").Value);
+                		string gtime = entry.Element("time").Value;
                 		gtime = gtime.Substring(0, 4) + "/" + gtime.Substring(4, 2) + "/" + gtime.Substring(6, 2) + " " + gtime.Substring(8, 2) + ":" + gtime.Substring(10, 2) + ":" + gtime.Substring(12, 2);
                 		DateTime dt = Convert.ToDateTime(gtime);
-               	 		Double gsize = Convert.ToDouble(foo.Element("size").Value) / 1024;
+               	 		Double gsize = Convert.ToDouble(entry.Element("size").Value) / 1024;
                 		this.Items.Add(new StarredItem
                 		{
-                    			FileID = foo.Element("id").Value,
+                    			FileID = entry.Element("id").Value,
                     			CreateDate = dt.ToString("yyyy/MM/dd HH:mm:ss"),
-                    			Size = comm.ConvertSize(Convert.ToDecimal(foo.Element("size").Value)),
-                    			FileName = foo.Element("rawentryname").Value,
+                    			Size = comm.ConvertSize(Convert.ToDecimal(entry.Element("size").Value)),
+                    			FileName = entry.Element("rawentryname").Value,
                     			TypeStr = t[0],
                     			TypeUrl = t[1],
                     			MarkUrl = gmarkType,
@@ -70,15 +70,15 @@ namespace FenbeTec
         	public IEnumerable LoadDataFolder(IEnumerable syncdata)
         	{
             		this.Items.Clear();
-            		foreach (XElement foo in syncdata)
+            		foreach (XElement entry in syncdata)
             		{
                 		string gmarks = "";
                 		string gmarkType = "";
                 		CommonFactory comm = new CommonFactory();
 
-				if (foo.Element("marks") != null)
+				if (entry.Element("marks") != null)
 				{
-					gmarks = foo.Element("marks").Value;
+					gmarks = entry.Element("marks").Value;
 					gmarkType = "/FenbeTec;component/Images/icon_star_on.png";
 				}
 				else
@@ -86,19 +86,19 @@ namespace FenbeTec
 					gmarks = "0";
 					gmarkType = "/FenbeTec;component/Images/icon_star_off.png";
 				}
-                		List<string> t = comm.chkSnycType(foo.Element("rawentryname").Value);
-                		string gtime = foo.Element("time").Value;
+                		List<string> t = comm.chkSnycType(entry.Element("rawentryname").Value);
+                		string gtime = entry.Element("time").Value;
                 		gtime = gtime.Substring(0, 4) + "/" + gtime.Substring(4, 2) + "/" + gtime.Substring(6, 2) + " " + gtime.Substring(8, 2) + ":" + gtime.Substring(10, 2) + ":" + gtime.Substring(12, 2);
                 		DateTime dt = Convert.ToDateTime(gtime);
                 		string LastDate = _comm.LastChangeTime(dt);
-                		Double gsize = Convert.ToDouble(foo.Element("size").Value) / 1024;
+                		Double gsize = Convert.ToDouble(entry.Element("size").Value) / 1024;
                 		this.Items.Add(new StarredItem
                 		{
-                    			FileID = foo.Element("id").Value,
+                    			FileID = entry.Element("id").Value,
                     			CreateDate = dt.ToString("yyyy/MM/dd HH:mm:ss"),
 					GroupDate = LastDate,
-                    			Size = comm.ConvertSize(Convert.ToDecimal(foo.Element("size").Value)),
-                    			FileName = foo.Element("rawentryname").Value,
+                    			Size = comm.ConvertSize(Convert.ToDecimal(entry.Element("size").Value)),
+                    			FileName = entry.Element("rawentryname").Value,
                     			TypeStr = "FOLDER",
 					TypeUrl = "/FenbeTec;component/Images/icon_folder.png",
                     			MarkUrl = gmarkType,
@@ -123,16 +123,16 @@ namespace FenbeTec
         	public IEnumerable LoadData(IEnumerable syncdata)
         	{
         		this.Items.Clear();
-			foreach (XElement foo in syncdata)
+			foreach (XElement entry in syncdata)
 			{
-				string gname = foo.Element("display").Value;
+				string gname = entry.Element("display").Value;
 				byte[] decbuff = Convert.FromBase64String(gname);
 				// Convert to utf - 8 string
 				string result_string = System.Text.Encoding.UTF8.GetString(decbuff, 0, decbuff.Length);
 				
 				string gmarkType = "";
 				CommonFactory comm = new CommonFactory();
-				if (foo.Element("markid").Value ==  "1")
+				if (entry.Element("markid").Value ==  "1")
 				{
 					gmarkType = "/FenbeTec;component/Images/icon_star_on.png";
 				}
@@ -140,35 +140,35 @@ namespace FenbeTec
 				{
 					gmarkType = "/FenbeTec;component/Images/icon_star_off.png";
 				}
-				if (foo.Name.LocalName.Equals("folder"))
+				if (entry.Name.LocalName.Equals("folder"))
 				{
                 			this.Items.Add(new StarredItem
                 			{
-                    				FileID = foo.Element("id").Value,
-                    				CreateDate = Convert.ToDateTime(foo.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
-                    				Size = comm.ConvertSize(Convert.ToDecimal(foo.Element("treesize").Value)),
+                    				FileID = entry.Element("id").Value,
+                    				CreateDate = Convert.ToDateTime(entry.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
+                    				Size = comm.ConvertSize(Convert.ToDecimal(entry.Element("treesize").Value)),
                     				FileName = System.Text.Encoding.UTF8.GetString(decbuff, 0, decbuff.Length),
                     				TypeStr = "FOLDER",
 						TypeUrl = "/FenbeTec;component/Images/icon_folder.png",
                     				MarkUrl = gmarkType,
-                    				MarkID = foo.Element("markid").Value,
+                    				MarkID = entry.Element("markid").Value,
 						IsFolder = true
                 			});					
 				}
 				else
 				{
                 			List<string> t = comm.chkSnycType(System.Text.Encoding.UTF8.GetString(decbuff, 0, decbuff.Length));
-               	 			Double gsize = Convert.ToDouble(foo.Element("size").Value) / 1024;
+               	 			Double gsize = Convert.ToDouble(entry.Element("size").Value) / 1024;
 	                		this.Items.Add(new StarredItem
 	                		{
-	                    			FileID = foo.Element("id").Value,
-	                    			CreateDate = Convert.ToDateTime(foo.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
-	                    			Size = comm.ConvertSize(Convert.ToDecimal(foo.Element("size").Value)),
+	                    			FileID = entry.Element("id").Value,
+	                    			CreateDate = Convert.ToDateTime(entry.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
+	                    			Size = comm.ConvertSize(Convert.ToDecimal(entry.Element("size").Value)),
 	                    			FileName = System.Text.Encoding.UTF8.GetString(decbuff, 0, decbuff.Length),
 	                    			TypeStr = t[0],
 						TypeUrl = t[1],
 	                    			MarkUrl = gmarkType,
-	                    			MarkID = foo.Element("markid").Value,
+	                    			MarkID = entry.Element("markid").Value,
                         			IsFolder = false
 	                		});
                 		}
