@@ -142,16 +142,16 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
                 OpenFolderBrowse(Folder);
                 return;
             }
-            _inforelay = new InfoRelay(("https://" + _token.Inforelay));
+            _inforelay = new InfoRelay("https://" + _token.Inforelay);
             _inforelay.ApiCompleted += this.ir_ApiCompleted;
             _inforelay.FolderGetSharedFolderList(_token.TokenString, _token.Id);
             _pagetitle.NowFolderID = Folder;
         }
         private void OpenFolderBrowse(string Folder)
         {
-            _inforelay = new InfoRelay(("https://" + _token.Inforelay));
+            _inforelay = new InfoRelay("https://" + _token.Inforelay);
             _inforelay.ApiCompleted += this.irFolderBrowse_ApiCompleted;
-            _inforelay.FolderBrowse(_token.TokenString, _token.Id, Folder, 1, ((Application.Current as App).App_SettingFileSort), 1);
+            _inforelay.FolderBrowse(_token.TokenString, _token.Id, Folder, 1, (Application.Current as App).App_SettingFileSort, 1);
             _pagetitle.NowFolderID = Folder;
         }
 
@@ -265,11 +265,11 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
         #region MenuFunction
         void ContextMenu_Opened(object sender, RoutedEventArgs e)
         {
-            ListBoxItem targetListBoxItem = ((ListBox)this.SharedList).ItemContainerGenerator.ContainerFromItem(((ContextMenu)sender).DataContext) as ListBoxItem;
+            ListBoxItem targetListBoxItem = this.SharedList.ItemContainerGenerator.ContainerFromItem(((ContextMenu)sender).DataContext) as ListBoxItem;
             _menu = (ContextMenu)sender;
             _menu.IsOpen = true;
             mysyncitem = targetListBoxItem.DataContext as SpaceListItem;
-            MenuItem _menuitem = ((ContextMenu)_menu).Items[0] as MenuItem;
+            MenuItem _menuitem = _menu.Items[0] as MenuItem;
             _menu.IsOpen = true;
             if (mysyncitem.MarkID == "1")
             {
@@ -617,7 +617,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             {
                 InfoRelay _IR = new InfoRelay("https://" + _token.Inforelay);
                 _IR.ApiCompleted += this.ir_ApiCompleted;
-                _IR.FolderBrowse(_token.TokenString, _token.Id, root.Element("id").Value, 1, ((Application.Current as App).App_SettingFileSort), 1);
+                _IR.FolderBrowse(_token.TokenString, _token.Id, root.Element("id").Value, 1, (Application.Current as App).App_SettingFileSort, 1);
                 _pagetitle.NowFolderID = root.Element("id").Value;
             }
             else
