@@ -61,14 +61,14 @@ namespace FenbeTec
                 }
 
 
-                if ((el.Element("isfolder").Value) == "1")
+                if (el.Element("isfolder").Value == "1")
                 {
                     Items.Add(new SpaceListItem()
                     {
                         FolderID = el.Element("id").Value,
                         CreateDate = Convert.ToDateTime(el.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
                         Size = cf.ConvertSize(Convert.ToDecimal(el.Element("size").Value)),
-                        FolderName = (el.Element("rawentryname").Value),
+                        FolderName = el.Element("rawentryname").Value,
                         TypeStr = "FOLDER",
                         TypeUrl = "/FenbeTec;component/Images/icon_folder.png",
                         MarkUrl = MarkUrl,
@@ -88,7 +88,7 @@ namespace FenbeTec
                         FolderID = el.Element("id").Value,
                         CreateDate = Convert.ToDateTime(el.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
                         Size = cf.ConvertSize(Convert.ToDecimal(el.Element("size").Value)),
-                        FolderName = (el.Element("rawentryname").Value),
+                        FolderName = el.Element("rawentryname").Value,
                         TypeStr = lsext[0],
                         TypeUrl = lsext[1],
                         MarkUrl = MarkUrl,
@@ -118,7 +118,6 @@ namespace FenbeTec
             {
                 gStrContextdisplay = el.Element("display").Value;
                 gByteContextdisplay = Convert.FromBase64String(gStrContextdisplay);
-                System.Text.Encoding.UTF8.GetString(gByteContextdisplay, 0, gByteContextdisplay.Length);
 
 
                 MarkUrl = "";
