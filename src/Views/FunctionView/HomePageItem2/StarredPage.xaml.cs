@@ -694,7 +694,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
             }
             else if (musictype.Contains(selectedItem.TypeStr.ToUpper()))                //如果是支援的音樂格式
             {
-                String PlayURL = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER&fi=" + selectedItem.FileID + "&pv=1";
+                String PlayURL = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237&fi=" + selectedItem.FileID + "&pv=1";
                 MediaPlayerLauncher mlaunch = new MediaPlayerLauncher();
 
                 mlaunch.Media = new Uri(PlayURL, UriKind.Absolute);
@@ -709,7 +709,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
             }
             else if (vediotype.Contains(selectedItem.TypeStr.ToUpper()))                //如果是支援的視訊格式
             {
-                String PlayURL = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER&fi=" + selectedItem.FileID + "&pv=1";
+                String PlayURL = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237&fi=" + selectedItem.FileID + "&pv=1";
                 MediaPlayerLauncher mlaunch = new MediaPlayerLauncher();
 
                 mlaunch.Media = new Uri(PlayURL, UriKind.Absolute);
@@ -720,7 +720,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem2
             }
             else if (filetype.Contains(selectedItem.TypeStr.ToUpper()))                 //如果是支援的文件格式
             {
-                String PlayURL = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER&fi=" + selectedItem.FileID + "&pv=1";
+                String PlayURL = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237&fi=" + selectedItem.FileID + "&pv=1";
                 WebBrowserTask webBrowserTask = new WebBrowserTask();
                 webBrowserTask.Uri = new Uri(PlayURL, UriKind.Absolute);
                 webBrowserTask.Show();

@@ -666,7 +666,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             else if (musictype.Contains(item.TypeStr.ToUpper()))
             {
                 linkurl = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString +
-                    "/?dis=YOUR_DISTRIBUTOR_ID&fi=" + item.FolderID + "&pv=1";
+                    "/?dis=79121237&fi=" + item.FolderID + "&pv=1";
                 MediaPlayerLauncher mediaPlayerLauncher = new MediaPlayerLauncher();
                 mediaPlayerLauncher.Media = new Uri(linkurl, UriKind.Absolute);
                 mediaPlayerLauncher.Location = MediaLocationType.Data;
@@ -680,7 +680,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             else if (vediotype.Contains(item.TypeStr.ToUpper()))
             {
                 linkurl = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString +
-                    "/?dis=YOUR_DISTRIBUTOR_ID&fi=" + item.FolderID + "&pv=1";
+                    "/?dis=79121237&fi=" + item.FolderID + "&pv=1";
                 MediaPlayerLauncher mediaPlayerLauncher = new MediaPlayerLauncher();
                 mediaPlayerLauncher.Media = new Uri(linkurl, UriKind.Absolute);
                 mediaPlayerLauncher.Location = MediaLocationType.Data;
@@ -690,7 +690,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem4
             else if (filetype.Contains(item.TypeStr.ToUpper()))
             {
                 linkurl = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString +
-                "/?dis=YOUR_DISTRIBUTOR_ID&fi=" + item.FolderID + "&pv=1";
+                "/?dis=79121237&fi=" + item.FolderID + "&pv=1";
                 WebBrowserTask webBrowserTask = new WebBrowserTask();
                 webBrowserTask.Uri = new Uri(linkurl, UriKind.Absolute);
                 webBrowserTask.Show();
