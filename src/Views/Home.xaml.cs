@@ -32,7 +32,7 @@ namespace FenbeTec.Views
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        protected void OnMySysnFolder_Tap(object sender, System.Windows.Input.GestureEventArgs e)
+        protected void OnMySyncFolder_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
             NavigationService.Navigate(new Uri("/Views/FunctionView/HomePageItem1/MySyncFolder.xaml", UriKind.Relative));
         }
