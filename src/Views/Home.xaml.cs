@@ -113,8 +113,8 @@ namespace FenbeTec.Views
                 var messageBoxResult = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("Home_back_isExit").Replace("^^", "\r\n"), "", MessageBoxButton.OKCancel);
                 if (messageBoxResult == MessageBoxResult.OK)
                 {
-                    Microsoft.Xna.Framework.Game a = new Microsoft.Xna.Framework.Game();
-                    a.Exit();
+                    Microsoft.Xna.Framework.Game g = new Microsoft.Xna.Framework.Game();
+                    g.Exit();
                 }
                 else if (messageBoxResult == MessageBoxResult.Cancel)
                 {
