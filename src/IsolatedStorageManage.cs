@@ -29,8 +29,8 @@ namespace FenbeTec
         /// <summary>
         /// 是否登入
         /// </summary>
-        /// <param name="value">檔案名稱</param>
-        public bool GetIsIsLoginFlag(string value)
+        /// <param name="key">檔案名稱</param>
+        public bool GetIsLoginFlag(string key)
         {
             bool IsFlag = false;
             using (IsolatedStorageFile settings = IsolatedStorageFile.GetUserStoreForApplication())

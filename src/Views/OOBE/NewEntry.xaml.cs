@@ -53,7 +53,7 @@ namespace FenbeTec.Views
             Microsoft.Xna.Framework.Game g = new Microsoft.Xna.Framework.Game();
 
             //如果有登入過 直接退出 沒有進行引導畫面
-            if (_iso.GetIsIsLoginFlag("UserLogin.txt"))
+            if (_iso.GetIsLoginFlag("UserLogin.txt"))
             {
                 g.Exit();
                 return;
