@@ -50,9 +50,9 @@ namespace FenbeTec
 
         public bool IsLightTheme ()
         {
-            var Backgroundcolor = ( Visibility )Application.Current.Resources["PhoneLightThemeVisibility"];
+            var lightThemeVisibility = ( Visibility )Application.Current.Resources["PhoneLightThemeVisibility"];
 
-            if ( (int)Backgroundcolor == (int)Visibility.Visible )
+            if ( lightThemeVisibility == Visibility.Visible )
                 return true;
             else
                 return false;
