@@ -237,13 +237,11 @@ namespace FenbeTec
         {
             if ( insertlong > new decimal( GB ) )
             {
-                decimal a = insertlong / new decimal( GB );
-                return a.ToString( "0.00" ) + "GB";
+                return ( insertlong / new decimal( GB ) ).ToString( "0.00" ) + "GB";
             }
             else if ( insertlong > new decimal( MB ) )
             {
-                decimal a = insertlong / new decimal( MB );
-                return a.ToString( "0.00" ) + "MB";
+                return ( insertlong / new decimal( MB ) ).ToString( "0.00" ) + "MB";
             }
             else if ( insertlong > new decimal( KB ) )
             {
@@ -329,8 +327,7 @@ namespace FenbeTec
         public string webrelayStr( string input,string type)
         {
             byte[] s=UTF8Encoding.UTF8.GetBytes("pfd="+input+",st="+type+",pv=1");
-            string base64 = Convert.ToBase64String(s);
-            return base64;
+            return Convert.ToBase64String(s);
         }
 
         /// <summary>
