@@ -31,11 +31,11 @@ namespace FenbeTec
         /// <returns></returns>
         public bool IsMusicType(string input)
         {
-            int strnta = input.LastIndexOf( "." ) + 1;
-            int strntb = input.Length - strnta;
-            if ( strnta > 0 )
+            int extStart = input.LastIndexOf( "." ) + 1;
+            int extLength = input.Length - extStart;
+            if ( extStart > 0 )
             {
-                input = input.Substring( strnta, strntb );
+                input = input.Substring( extStart, extLength );
             }
             if ( musictype.Contains( input.ToUpper() ) )
             {
@@ -65,11 +65,11 @@ namespace FenbeTec
         /// <returns></returns>
         public bool IsPhoto(string input)
         {
-            int strnta = input.LastIndexOf( "." ) + 1;
-            int strntb = input.Length - strnta;
-            if ( strnta > 0 )
+            int extStart = input.LastIndexOf( "." ) + 1;
+            int extLength = input.Length - extStart;
+            if ( extStart > 0 )
             {
-                input = input.Substring( strnta, strntb );
+                input = input.Substring( extStart, extLength );
             }
             if ( imagetype.Contains( input.ToUpper() ) )
             {
@@ -187,9 +187,9 @@ namespace FenbeTec
         {
             Microsoft.Phone.Tasks.EmailComposeTask emailcomposetask = new Microsoft.Phone.Tasks.EmailComposeTask();
 
-            int strnta = shareUrl.LastIndexOf( "/" ) + 1;
-            int strntb = shareUrl.Length - strnta;
-            string sharecode = shareUrl.Substring( (strnta), strntb );
+            int codeStart = shareUrl.LastIndexOf( "/" ) + 1;
+            int codeLength = shareUrl.Length - codeStart;
+            string sharecode = shareUrl.Substring( codeStart, codeLength );
 
             string mailbody = LocalizedStrings.getString( "share_mailbody" );
             mailbody = mailbody.Replace( "^^", "\n" );
@@ -264,13 +264,13 @@ namespace FenbeTec
         /// <returns></returns>
         public List<string> chkSnycType(string str)
         {
-            int inta = 0;
-            int intb = 0;
+            int extStart = 0;
+            int extLength = 0;
             List<string> temp = new List<string>();
-            inta = str.LastIndexOf( "." ) + 1;
-            intb = str.Length - inta;
-            if(inta>0){
-                str = str.Substring( inta, intb );
+            extStart = str.LastIndexOf( "." ) + 1;
+            extLength = str.Length - extStart;
+            if(extStart>0){
+                str = str.Substring( extStart, extLength );
             }
             temp.Add( str );
             if(musictype.Contains(str.ToUpper())){
@@ -337,13 +337,13 @@ namespace FenbeTec
         /// <returns>字串陣列，index=0檔名，=1附檔名</returns>
         public string[] SplitReName( string input )
         {
-            string[] loginName = new string[2];
-            int inta = input.LastIndexOf( "." );
-            int intb = input.Length;
-            if ( inta < 0 ) inta = intb;
-            loginName[0] = input.Substring( 0, inta );
-            loginName[1] = input.Substring( inta, intb-inta );
-            return loginName;
+            string[] nameParts = new string[2];
+            int dotIndex = input.LastIndexOf( "." );
+            int length = input.Length;
+            if ( dotIndex < 0 ) dotIndex = length;
+            nameParts[0] = input.Substring( 0, dotIndex );
+            nameParts[1] = input.Substring( dotIndex, length-dotIndex );
+            return nameParts;
         }
 
         #endregion
