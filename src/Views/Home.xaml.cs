@@ -32,7 +32,7 @@ namespace FenbeTec.Views
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        protected void OnMySysnFolder_Tap(object sender, System.Windows.Input.GestureEventArgs e)
+        protected void OnMySyncFolder_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
             NavigationService.Navigate(new Uri("/Views/FunctionView/HomePageItem1/MySyncFolder.xaml", UriKind.Relative));
         }
@@ -113,8 +113,8 @@ namespace FenbeTec.Views
                 var messageBoxResult = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("Home_back_isExit").Replace("^^", "\r\n"), "", MessageBoxButton.OKCancel);
                 if (messageBoxResult == MessageBoxResult.OK)
                 {
-                    Microsoft.Xna.Framework.Game a = new Microsoft.Xna.Framework.Game();
-                    a.Exit();
+                    Microsoft.Xna.Framework.Game g = new Microsoft.Xna.Framework.Game();
+                    g.Exit();
                 }
                 else if (messageBoxResult == MessageBoxResult.Cancel)
                 {
