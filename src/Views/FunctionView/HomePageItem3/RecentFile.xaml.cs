@@ -50,7 +50,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3 {
         private string _NowFolderRoot = "";
         //儲存Parent的FolderID
         private string _ParentFolder = "";
-        private RecentFileViewModel _rexentfile = new RecentFileViewModel();
+        private RecentFileViewModel _recentfile = new RecentFileViewModel();
         private FenbeTec.Model.Token _token = new FenbeTec.Model.Token();
         private RecentItem _recentitem = new RecentItem();
         private CommonFactory _comm = new CommonFactory();
@@ -176,7 +176,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3 {
                         where c.Name == "entry"
                         select c;
                 int i = 0;
-                var grouplist = _rexentfile.LoadData(detailfile);
+                var grouplist = _recentfile.LoadData(detailfile);
                 foreach (Group<RecentItem> str in grouplist)
                 {
                     i++;

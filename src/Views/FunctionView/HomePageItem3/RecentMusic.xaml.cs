@@ -34,7 +34,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
         private string _Url = "";
         private string _NowFolderRoot = "";
         private string _ParentFolder = "";
-        private RecentMusicViewModel _rexentmusic = new RecentMusicViewModel();
+        private RecentMusicViewModel _recentmusic = new RecentMusicViewModel();
         private Token _token = new Token();
         private RecentItem _recentitem = new RecentItem();
         private CommonFactory _comm = new CommonFactory();
@@ -157,7 +157,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
             if (rootElement.Element("status").Value == "0")
             {
                 var entryList = from c in document.Descendants() where c.Name == "entry" select c;
-                IEnumerable groupedByCustomList = _rexentmusic.LoadData(entryList);
+                IEnumerable groupedByCustomList = _recentmusic.LoadData(entryList);
                 //微軟後台播放音樂存成List
                 AudioTrack track = new AudioTrack();
                 List<AudioTrack> tracks = new List<AudioTrack>();
@@ -180,7 +180,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                     (App.Current as App).App_MusicAndPhotoList = tracks;
                       
                 }
-                RecentMusicList.ItemsSource = _comm.OrderByList(_rexentmusic.LoadData(entryList));
+                RecentMusicList.ItemsSource = _comm.OrderByList(_recentmusic.LoadData(entryList));
             }
             else
             {
