@@ -372,7 +372,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3 {
             {
                 return;
             }
-            string renamestr = e.Result as string;
+            string renamestr = e.Result;
             if (renamestr != "")
             {
                 if (!_verification.IsSpac(renamestr))

@@ -96,18 +96,18 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
 
         private void gBackWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-                this.Dispatcher.BeginInvoke((Action)(() =>
+                this.Dispatcher.BeginInvoke(() =>
                 {
                     _Progress.ProgressValue = e.ProgressPercentage;
-                }));
+                });
         }
 
         private void gBackWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            this.Dispatcher.BeginInvoke((Action)(() =>
+            this.Dispatcher.BeginInvoke(() =>
             {
                 _Progress.HideProgress();
-            }));
+            });
         }
 
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
@@ -487,7 +487,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                 Title = "BRIVERIA WebStorage",
                 BackTitle = FenbeTec.Res.LocalizedStrings.getString("Attr_recent_changes"),
                 BackBackgroundImage = null,
-                BackContent = _FirstCountStr. ToString(),
+                BackContent = _FirstCountStr,
 
             };
             if (AccountsTile == null)
@@ -508,7 +508,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                     Title = "First Expenses",
                     BackgroundImage = new Uri("isostore:/Shared/ShellContent/Title.jpg", UriKind.Absolute),
                     BackBackgroundImage = null,
-                    BackContent = this._FirstCountStr.ToString(),
+                    BackContent = this._FirstCountStr,
 
                 };
                 AccountsTile.Update(tile);
