@@ -177,10 +177,10 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3 {
                         select c;
                 int i = 0;
                 var grouplist = _recentfile.LoadData(detailfile);
-                foreach (Group<RecentItem> str in grouplist)
+                foreach (Group<RecentItem> group in grouplist)
                 {
                     i++;
-                    List<RecentItem> stylegroup = str.Items as List<RecentItem>;
+                    List<RecentItem> stylegroup = group.Items as List<RecentItem>;
                     RecentItem styleRecord = stylegroup[0];
                     _FirstCountStr  = styleRecord.FileName;
                     if (i == 1) { break; }
@@ -355,16 +355,16 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3 {
         /// <param name="e"></param>
         protected void MenuRename_click(object sender, RoutedEventArgs e)
         {
-            string[] _foldertype = _comm.SplitReName(_recentitem.FileName);
+            string[] filename = _comm.SplitReName(_recentitem.FileName);
             InputPrompt prompt = new InputPrompt
             {
                 Message = Res.LocalizedStrings.getString("box_msg_rename_folder"),
-                Value = _foldertype[0],
+                Value = filename[0],
                 IsCancelVisible = true
             };
             prompt.Completed += PopRenameCompleted;
             prompt.Show();
-            renameext =_foldertype[1];
+            renameext =filename[1];
         }
         private void PopRenameCompleted(object sender, PopUpEventArgs<string, PopUpResult> e)
         {

@@ -408,8 +408,8 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                 protected void MenuDelete_click(object sender, RoutedEventArgs e)
         {
             
-            MessageBoxResult w = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(FenbeTec.Res.LocalizedStrings.getString("dialog_delete_confirm"), _recentitem.FileName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
-            if (w == MessageBoxResult.OK)
+            MessageBoxResult result = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(FenbeTec.Res.LocalizedStrings.getString("dialog_delete_confirm"), _recentitem.FileName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
+            if (result == MessageBoxResult.OK)
             {
             _Progress.ShowProgress("", 150, 5);
             _inforelay.FolderRemove(_token.TokenString, _token.Id, _recentitem.FileID);

@@ -111,13 +111,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                 var root = xml.Root;
                 if (root.Element("status").Value == "0")
                 {
-                    var itms = xml.Descendants().Where(c => c.Name == "entry");
-                    if (itms.Count() != 0)
+                    var items = xml.Descendants().Where(c => c.Name == "entry");
+                    if (items.Count() != 0)
                     {
-                        getfolder.LoadData(itms);
+                        getfolder.LoadData(items);
                         Dispatcher.BeginInvoke(() =>
                         {
-                            this.myList.ItemsSource = getfolder.LoadData(itms);
+                            this.myList.ItemsSource = getfolder.LoadData(items);
                         });
                     }
 
@@ -186,11 +186,11 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
         #region extra
         protected void appbntpin_click(object sender, EventArgs e)
         {
-            var mysec = ShellTile.ActiveTiles.FirstOrDefault(t => t.NavigationUri.ToString().Equals("/ExpensesView/ExpensesNew.xaml"));
-            var m = ShellTile.ActiveTiles.First();
-            if (mysec == null)
+            var tile = ShellTile.ActiveTiles.FirstOrDefault(t => t.NavigationUri.ToString().Equals("/ExpensesView/ExpensesNew.xaml"));
+            var firsttile = ShellTile.ActiveTiles.First();
+            if (tile == null)
             {
-                if (m != null)
+                if (firsttile != null)
                 {
                     StandardTileData _data;
                     StandardTileData NewTileData = new StandardTileData
@@ -201,7 +201,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                         BackBackgroundImage = new Uri(_TileUri, UriKind.RelativeOrAbsolute)
                     };
                     _data = NewTileData;
-                    m.Update(_data);
+                    firsttile.Update(_data);
                     ShellTile.Create(new Uri("/ExpensesView/ExpensesNew.xaml", UriKind.Relative), _data);
                 }
 
@@ -217,7 +217,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                     BackBackgroundImage = new Uri(_TileUri, UriKind.RelativeOrAbsolute)
                 };
                 _data = NewTileData;
-                mysec.Update(_data);
+                tile.Update(_data);
             }
         }
 
@@ -310,27 +310,27 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
             menu.IsOpen = true;
             this.mysyncitem = myitem.DataContext as SpaceListItem;
 
-            MenuItem _t = menu.Items[0] as MenuItem;
+            MenuItem mi = menu.Items[0] as MenuItem;
             menu.IsOpen = true;
             if (mysyncitem.MarkID == "1")
             {
-                if (_t != null)
+                if (mi != null)
                 {
-                    _t.Click -= MenuRemoveStar_click;
-                    _t.Click -= MenuAddStar_click;
+                    mi.Click -= MenuRemoveStar_click;
+                    mi.Click -= MenuAddStar_click;
                 }
-                _t.Header = LocalizedStrings.getString("long_click_remove_star");
-                _t.Click += MenuRemoveStar_click;
+                mi.Header = LocalizedStrings.getString("long_click_remove_star");
+                mi.Click += MenuRemoveStar_click;
             }
             else
             {
-                if (_t != null)
+                if (mi != null)
                 {
-                    _t.Click -= MenuAddStar_click;
-                    _t.Click -= MenuRemoveStar_click;
+                    mi.Click -= MenuAddStar_click;
+                    mi.Click -= MenuRemoveStar_click;
                 }
-                _t.Header = LocalizedStrings.getString("long_click_add_star");
-                _t.Click += MenuAddStar_click;
+                mi.Header = LocalizedStrings.getString("long_click_add_star");
+                mi.Click += MenuAddStar_click;
             }
         }
 
