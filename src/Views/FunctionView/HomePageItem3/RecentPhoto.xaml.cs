@@ -192,7 +192,6 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
             {
                 if (firsttile != null)
                 {
-                    StandardTileData _data;
                     StandardTileData NewTileData = new StandardTileData
                     {
                         Title = "First" + " " + "Expenses",
@@ -200,15 +199,13 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                         BackTitle = "MoneyRescue",
                         BackBackgroundImage = new Uri(_TileUri, UriKind.RelativeOrAbsolute)
                     };
-                    _data = NewTileData;
-                    firsttile.Update(_data);
-                    ShellTile.Create(new Uri("/ExpensesView/ExpensesNew.xaml", UriKind.Relative), _data);
+                    firsttile.Update(NewTileData);
+                    ShellTile.Create(new Uri("/ExpensesView/ExpensesNew.xaml", UriKind.Relative), NewTileData);
                 }
 
             }
             else
             {
-                StandardTileData _data;
                 StandardTileData NewTileData = new StandardTileData
                 {
                     Title = "First" + " " + "Expenses",
@@ -216,8 +213,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                     BackTitle = "MoneyRescue",
                     BackBackgroundImage = new Uri(_TileUri, UriKind.RelativeOrAbsolute)
                 };
-                _data = NewTileData;
-                tile.Update(_data);
+                tile.Update(NewTileData);
             }
         }
 
