@@ -34,7 +34,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
         private string _Url = "";
         private string _NowFolderRoot = "";
         private string _ParentFolder = "";
-        private RecentMusicViewModel _rexentmusic = new RecentMusicViewModel();
+        private RecentMusicViewModel _recentmusic = new RecentMusicViewModel();
         private Token _token = new Token();
         private RecentItem _recentitem = new RecentItem();
         private CommonFactory _comm = new CommonFactory();
@@ -96,18 +96,18 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
 
         private void gBackWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-                this.Dispatcher.BeginInvoke((Action)(() =>
+                this.Dispatcher.BeginInvoke(() =>
                 {
                     _Progress.ProgressValue = e.ProgressPercentage;
-                }));
+                });
         }
 
         private void gBackWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            this.Dispatcher.BeginInvoke((Action)(() =>
+            this.Dispatcher.BeginInvoke(() =>
             {
                 _Progress.HideProgress();
-            }));
+            });
         }
 
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
@@ -157,7 +157,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
             if (rootElement.Element("status").Value == "0")
             {
                 var entryList = from c in document.Descendants() where c.Name == "entry" select c;
-                IEnumerable groupedByCustomList = _rexentmusic.LoadData(entryList);
+                IEnumerable groupedByCustomList = _recentmusic.LoadData(entryList);
                 //微軟後台播放音樂存成List
                 AudioTrack track = new AudioTrack();
                 List<AudioTrack> tracks = new List<AudioTrack>();
@@ -180,7 +180,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                     (App.Current as App).App_MusicAndPhotoList = tracks;
                       
                 }
-                RecentMusicList.ItemsSource = _comm.OrderByList(_rexentmusic.LoadData(entryList));
+                RecentMusicList.ItemsSource = _comm.OrderByList(_recentmusic.LoadData(entryList));
             }
             else
             {
@@ -408,8 +408,8 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                 protected void MenuDelete_click(object sender, RoutedEventArgs e)
         {
             
-            MessageBoxResult w = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(FenbeTec.Res.LocalizedStrings.getString("dialog_delete_confirm"), _recentitem.FileName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
-            if (w == MessageBoxResult.OK)
+            MessageBoxResult result = MessageBox.Show(FenbeTec.Res.LocalizedStrings.getString("long_click_delete") + "\n" + String.Format(FenbeTec.Res.LocalizedStrings.getString("dialog_delete_confirm"), _recentitem.FileName), "BRIVERIA WebStorage", MessageBoxButton.OKCancel);
+            if (result == MessageBoxResult.OK)
             {
             _Progress.ShowProgress("", 150, 5);
             _inforelay.FolderRemove(_token.TokenString, _token.Id, _recentitem.FileID);
@@ -487,7 +487,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                 Title = "BRIVERIA WebStorage",
                 BackTitle = FenbeTec.Res.LocalizedStrings.getString("Attr_recent_changes"),
                 BackBackgroundImage = null,
-                BackContent = _FirstCountStr. ToString(),
+                BackContent = _FirstCountStr,
 
             };
             if (AccountsTile == null)
@@ -508,7 +508,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                     Title = "First Expenses",
                     BackgroundImage = new Uri("isostore:/Shared/ShellContent/Title.jpg", UriKind.Absolute),
                     BackBackgroundImage = null,
-                    BackContent = this._FirstCountStr.ToString(),
+                    BackContent = this._FirstCountStr,
 
                 };
                 AccountsTile.Update(tile);
