@@ -71,14 +71,14 @@ namespace FenbeTec.Views.FunctionView.UpLoadFunction
                 {
                     ChoosePhoto = e.ChosenPhoto;
                     //輸入完後的行為
-                    InputPrompt inuptBox = new InputPrompt
+                    InputPrompt inputBox = new InputPrompt
                     {
                         Message = Res.LocalizedStrings.getString("box_msg_rename_folder"),
                         Value = DateTime.Now.ToString("yyyyMMddHHmmss"),
                         IsCancelVisible = true,
                     };
-                    inuptBox.Completed += PopRenameCompleted;
-                    inuptBox.Show();
+                    inputBox.Completed += PopRenameCompleted;
+                    inputBox.Show();
                 }
             }
         }
@@ -118,27 +118,27 @@ namespace FenbeTec.Views.FunctionView.UpLoadFunction
                     else//檢查上傳輸入資料
                     {
                         MessageBox.Show(Res.LocalizedStrings.getString("please_enter_correct_keyword"));
-                        InputPrompt inuptBox = new InputPrompt
+                        InputPrompt inputBox = new InputPrompt
                         {
                             Message = Res.LocalizedStrings.getString("box_msg_rename_folder"),
                             Value = DateTime.Now.ToString("yyyyMMddHHmmss"),
                             IsCancelVisible = true,
                         };
-                        inuptBox.Completed += PopRenameCompleted;
-                        inuptBox.Show();
+                        inputBox.Completed += PopRenameCompleted;
+                        inputBox.Show();
                     }
                 }
                 else
                 {
                     MessageBox.Show(Res.LocalizedStrings.getString("box_msg_error_file_name_empty"));
-                    InputPrompt inuptBox = new InputPrompt
+                    InputPrompt inputBox = new InputPrompt
                     {
                         Message = Res.LocalizedStrings.getString("box_msg_rename_folder"),
                         Value = DateTime.Now.ToString("yyyyMMddHHmmss"),
                         IsCancelVisible = true,
                     };
-                    inuptBox.Completed += PopRenameCompleted;
-                    inuptBox.Show();
+                    inputBox.Completed += PopRenameCompleted;
+                    inputBox.Show();
                 }
             }
         }
