@@ -423,17 +423,17 @@ namespace FenbeTec.Views
                         {
                             var memStream = new MemoryStream();
                             wavFile.CopyTo(memStream);
-                            Dictionary<string, Object> parameters2 = new Dictionary<string, Object>();
-                            parameters2.Add("at", System.Net.HttpUtility.UrlEncode(new Com.Webstorage.Api.Entity.Attribute().ToString()));
-                            parameters2.Add("pa", _NowFolderRoot);
-                            parameters2.Add("rn", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(sFoldeName + ".wav")));
-                            parameters2.Add("filename", sFoldeName + ".wav");
-                            parameters2.Add("udata", new MemoryStream(memStream.ToArray()));
+                            Dictionary<string, Object> parameters = new Dictionary<string, Object>();
+                            parameters.Add("at", System.Net.HttpUtility.UrlEncode(new Com.Webstorage.Api.Entity.Attribute().ToString()));
+                            parameters.Add("pa", _NowFolderRoot);
+                            parameters.Add("rn", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(sFoldeName + ".wav")));
+                            parameters.Add("filename", sFoldeName + ".wav");
+                            parameters.Add("udata", new MemoryStream(memStream.ToArray()));
 
                             post = new SimpleUpload()
                             {
                                 url = "https://" + _token.Webrelay + "/webrelay/directupload/" + _token.TokenString + "/?dis=SERVICE_ID",
-                                parameters = parameters2
+                                parameters = parameters
                             };
                             post.UploadCompleted += po_UploadCompleted;
                             post.Submit();
