@@ -374,7 +374,7 @@ namespace FenbeTec.Views
             soundInstance.Play();
         }
 
-        private void WriteStraminIsolatedStorage(string pFileName, Stream pStream)
+        private void WriteStreamInIsolatedStorage(string pFileName, Stream pStream)
         {
             using (IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
             {
@@ -410,7 +410,7 @@ namespace FenbeTec.Views
                     _Progress.ShowProgress(LocalizedStrings.getString("progress_msg_uploading"), 0, 0);
 
                     //save data to local
-                    WriteStraminIsolatedStorage("cusrecord.wav", gStream);
+                    WriteStreamInIsolatedStorage("cusrecord.wav", gStream);
 
                     gStream.Close();
                     //the page is left when the upload completes
