@@ -15,10 +15,9 @@ namespace FenbeTec
         /// Register Auth
         /// </summary>
 
-        public  void RegAuthMethod(RegAuth reguth, string ID, string Password, string PasswordTwo, ref bool isAuth)
+        public  void RegAuthMethod(RegAuth regAuth, string ID, string Password, string PasswordTwo, ref bool isAuth)
         {
-            RegAuth enum_Pass = reguth;
-            switch (enum_Pass)
+            switch (regAuth)
             {
                 case RegAuth.IsEmailFromat:
                     if (IsValidEmail(ID))
