@@ -141,18 +141,18 @@ namespace FenbeTec.Views
 
                 if (root.Element("status").Value == "0")
                 {
-                    Token Token = new Token();
-                    Token.Id = txtId.Text;
-                    Token.Password = txtPassword.Password;
-                    Token.TokenString = root.Element("token").Value;
-                    Token.Inforelay = root.Element("inforelay").Value;
-                    Token.Webrelay = root.Element("webrelay").Value;
-                    Token.Searchserver = root.Element("searchserver").Value;
-                    Token.Servicegateway = _Servicegateway;
-                    if (isom.SetTokenIsolatedStorage("UserInfo.xml", Token))
+                    Token token = new Token();
+                    token.Id = txtId.Text;
+                    token.Password = txtPassword.Password;
+                    token.TokenString = root.Element("token").Value;
+                    token.Inforelay = root.Element("inforelay").Value;
+                    token.Webrelay = root.Element("webrelay").Value;
+                    token.Searchserver = root.Element("searchserver").Value;
+                    token.Servicegateway = _Servicegateway;
+                    if (isom.SetTokenIsolatedStorage("UserInfo.xml", token))
                     {
                         (Application.Current as App).App_TokenString = root.Element("token").Value;
-                        (Application.Current as App).App_Token = Token;
+                        (Application.Current as App).App_Token = token;
 
                         NavigationService.Navigate(new Uri("/Views/Home.xaml", UriKind.Relative));
                     }
