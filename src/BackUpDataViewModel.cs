@@ -61,7 +61,7 @@ namespace FenbeTec
                 }
                 else
                 {
-                    List<string> filetype = commfactory.chkSnycType(Encoding.UTF8.GetString(bytes, 0, bytes.Length));
+                    List<string> filetype = commfactory.chkSyncType(Encoding.UTF8.GetString(bytes, 0, bytes.Length));
                     double _fileSize = Convert.ToDouble(sitem.Element("size").Value) / 1024;
 
                     Items.Add(new SpaceListItem()

@@ -97,7 +97,7 @@ namespace FenbeTec
                 }
                 else
                 {
-                    List<string> filetype = commfactory.chkSnycType(Encoding.UTF8.GetString(bytes, 0, bytes.Length));
+                    List<string> filetype = commfactory.chkSyncType(Encoding.UTF8.GetString(bytes, 0, bytes.Length));
                     Double sizedouble = Convert.ToDouble(entry.Element("size").Value) / 1024;
                     this.Items.Add(new SpaceListItem()
                     {

@@ -77,7 +77,7 @@ namespace FenbeTec
                 {
                     response = "/FenbeTec;component/Images/icon_star_off.png";
                 }
-                List<string> folderLevel = comm.chkSnycType(System.Text.Encoding.UTF8.GetString(displayBytes, 0, displayBytes.Length));
+                List<string> folderLevel = comm.chkSyncType(System.Text.Encoding.UTF8.GetString(displayBytes, 0, displayBytes.Length));
                 double filesize = System.Convert.ToDouble(folder.Element("size").Value);
                 filesize = filesize / 1024;
                 SavedSearchEntity _entity = new SavedSearchEntity(displayName);
@@ -153,7 +153,7 @@ namespace FenbeTec
                 }
                 else
                 {
-                    List<string> folderLevel = comm.chkSnycType(System.Text.Encoding.UTF8.GetString(displayBytes, 0, displayBytes.Length));
+                    List<string> folderLevel = comm.chkSyncType(System.Text.Encoding.UTF8.GetString(displayBytes, 0, displayBytes.Length));
                     double filesize = System.Convert.ToDouble(folder.Element("size").Value);
                     filesize = filesize / 1024;
                     Items.Add(new SpaceListItem()
@@ -202,7 +202,7 @@ namespace FenbeTec
                     Marks = "0";
                     response = "/FenbeTec;component/Images/icon_star_off.png";
                 }
-                List<string> folderLevel = comm.chkSnycType(folder.Element("rawentryname").Value);
+                List<string> folderLevel = comm.chkSyncType(folder.Element("rawentryname").Value);
                 if (folder.Element("size") != null)
                 {
                     double filesize = System.Convert.ToDouble(folder.Element("size").Value);
@@ -256,7 +256,7 @@ namespace FenbeTec
                     Marks = "0";
                     response = "/FenbeTec;component/Images/icon_star_off.png";
                 }
-                List<string> folderLevel = comm.chkSnycType(folder.Element("rawentryname").Value);
+                List<string> folderLevel = comm.chkSyncType(folder.Element("rawentryname").Value);
                 if (folder.Element("size") != null)
                 {
                     double filesize = System.Convert.ToDouble(folder.Element("size").Value);
@@ -287,7 +287,7 @@ namespace FenbeTec
         /// <param name="SearchStr">搜尋字串</param>
         /// <param name="nametype">檢索類型</param>
         /// <param name="fileExtension">副檔名 格式為 1|1|1|1... 參照下方變數列舉 為0或1</param>
-        public void SesrchNavigate(string SearchStr, string nametype, string fileExtension)
+        public void SearchNavigate(string SearchStr, string nametype, string fileExtension)
         {
             string[] selectedFtype = fileExtension.Split('|');
             string Exts = "";

@@ -79,7 +79,7 @@ namespace FenbeTec
                 else
                 {
 
-                    lsext = cf.chkSnycType(el.Element("rawentryname").Value);
+                    lsext = cf.chkSyncType(el.Element("rawentryname").Value);
 
                     double size = Convert.ToDouble(el.Element("size").Value) / 1024;
 
@@ -150,7 +150,7 @@ namespace FenbeTec
                 }
                 else
                 {
-                    lsext = cf.chkSnycType(System.Text.Encoding.UTF8.GetString(gByteContextdisplay, 0, gByteContextdisplay.Length));
+                    lsext = cf.chkSyncType(System.Text.Encoding.UTF8.GetString(gByteContextdisplay, 0, gByteContextdisplay.Length));
 
                     double size = Convert.ToDouble(el.Element("size").Value) / 1024;
 

@@ -262,7 +262,7 @@ namespace FenbeTec
         /// </summary>
         /// <param name="str"></param>
         /// <returns></returns>
-        public List<string> chkSnycType(string str)
+        public List<string> chkSyncType(string str)
         {
             int extStart = 0;
             int extLength = 0;

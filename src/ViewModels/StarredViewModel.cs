@@ -45,7 +45,7 @@ namespace FenbeTec
 					gmarks = "0";
 					gmarkType = "/FenbeTec;component/Images/icon_star_off.png";
 				}
-                		List<string> t = comm.chkSnycType(entry.Element("rawentryname").Value);
+                		List<string> t = comm.chkSyncType(entry.Element("rawentryname").Value);
                 		string gtime = entry.Element("time").Value;
                 		gtime = gtime.Substring(0, 4) + "/" + gtime.Substring(4, 2) + "/" + gtime.Substring(6, 2) + " " + gtime.Substring(8, 2) + ":" + gtime.Substring(10, 2) + ":" + gtime.Substring(12, 2);
                 		DateTime dt = Convert.ToDateTime(gtime);
@@ -86,7 +86,7 @@ namespace FenbeTec
 					gmarks = "0";
 					gmarkType = "/FenbeTec;component/Images/icon_star_off.png";
 				}
-                		List<string> t = comm.chkSnycType(entry.Element("rawentryname").Value);
+                		List<string> t = comm.chkSyncType(entry.Element("rawentryname").Value);
                 		string gtime = entry.Element("time").Value;
                 		gtime = gtime.Substring(0, 4) + "/" + gtime.Substring(4, 2) + "/" + gtime.Substring(6, 2) + " " + gtime.Substring(8, 2) + ":" + gtime.Substring(10, 2) + ":" + gtime.Substring(12, 2);
                 		DateTime dt = Convert.ToDateTime(gtime);
@@ -157,7 +157,7 @@ namespace FenbeTec
 				}
 				else
 				{
-                			List<string> t = comm.chkSnycType(System.Text.Encoding.UTF8.GetString(decbuff, 0, decbuff.Length));
+                			List<string> t = comm.chkSyncType(System.Text.Encoding.UTF8.GetString(decbuff, 0, decbuff.Length));
                	 			Double gsize = Convert.ToDouble(entry.Element("size").Value) / 1024;
 	                		this.Items.Add(new StarredItem
 	                		{

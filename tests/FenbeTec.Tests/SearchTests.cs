@@ -136,7 +136,7 @@ namespace FenbeTec.Tests
         public void NavigationTakesEachTickedKindAndEntriesWithoutSizeAreListed()
         {
             Phone phone = Account();
-            new SearchViewModel().SesrchNavigate("rep", "", "0|1|1|1");
+            new SearchViewModel().SearchNavigate("rep", "", "0|1|1|1");
             Assert.Equal("WMV AVI MP4 DOC DOCX TXT PPT PPTX PDF XLSX XLS XML JPG PNG JPEG ", SearchViewModel.Ext);
             Assert.StartsWith("== FenbeTec.Views.FunctionView.SearchResultList", phone.Do("show"));
             XElement[] entry = { XElement.Parse("<entry><id>7</id><rawentryname>a.txt</rawentryname><time>20260101120000</time></entry>") };

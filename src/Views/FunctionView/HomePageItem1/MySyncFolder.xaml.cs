@@ -734,7 +734,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                                 }
                                 else
                                 {
-                                    List<string> snyctype = commf.chkSnycType(UTF8Encoding.UTF8.GetString(tBase64, 0, tBase64.Length));
+                                    List<string> synctype = commf.chkSyncType(UTF8Encoding.UTF8.GetString(tBase64, 0, tBase64.Length));
                                     double sizeKB = Convert.ToDouble(item.Element("size").Value) / 1024.0;
                                     ViewModel.Items.Add(new SpaceListItem()
                                     {
@@ -742,8 +742,8 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
                                         CreateDate = Convert.ToDateTime(item.Element("createdtime").Value).ToString("yyyy-MM-dd HH:mm:ss"),
                                         Size = commf.ConvertSize(Convert.ToDecimal(item.Element("size").Value)),
                                         FolderName = UTF8Encoding.UTF8.GetString(tBase64, 0, tBase64.Length),
-                                        TypeStr = snyctype[0],
-                                        TypeUrl = snyctype[1],
+                                        TypeStr = synctype[0],
+                                        TypeUrl = synctype[1],
                                         MarkUrl = Mark,
                                         MarkID = item.Element("markid").Value,
                                         IsFolder = false
