@@ -141,7 +141,7 @@ namespace FenbeTec
 
                     SimpleUpload po = new SimpleUpload()
                     {
-                        url = "https://" + _token.Webrelay + "/webrelay/directupload/" + _token.TokenString + "/?dis=YOUR_DIS_ID",
+                        url = "https://" + _token.Webrelay + "/webrelay/directupload/" + _token.TokenString + "/?dis=79121237",
                         parameters = parameters
                     };
                     po.UploadCompleted += new SimpleUpload.UploadCompletedHandler( po_UploadCompleted );

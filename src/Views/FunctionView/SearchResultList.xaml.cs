@@ -613,7 +613,7 @@ namespace FenbeTec.Views.FunctionView
             }
             else if (musictype.Contains(itemSelected.TypeStr.ToUpper()))
             {
-                String MusicUrl = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=YOUR_SERVICE_ID" +
+                String MusicUrl = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237" +
                                 "&fi=" + itemSelected.FolderID + "&pv=1";
 
                 MediaPlayerLauncher media = new MediaPlayerLauncher();
@@ -629,7 +629,7 @@ namespace FenbeTec.Views.FunctionView
             else if (vediotype.Contains(itemSelected.TypeStr.ToUpper()))
             {
                 //影片
-                String VideoUrl = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=YOUR_SERVICE_ID" +
+                String VideoUrl = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237" +
                                 "&fi=" + itemSelected.FolderID + "&pv=1";
 
                 MediaPlayerLauncher media = new MediaPlayerLauncher();
@@ -640,7 +640,7 @@ namespace FenbeTec.Views.FunctionView
             }
             else if (filetype.Contains(itemSelected.TypeStr.ToUpper()))
             {
-                String FileUrl = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=YOUR_SERVICE_ID" +
+                String FileUrl = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237" +
                                 "&fi=" + itemSelected.FolderID + "&pv=1";
 
                 WebBrowserTask webBrowserTask = new WebBrowserTask();
@@ -793,7 +793,7 @@ namespace FenbeTec.Views.FunctionView
                 {"udata", new MemoryStream()},
             };
 
-            post = new SimpleUpload { url = "https://" + _token.Webrelay + "/webrelay/directupload/" + _token.TokenString + "/?dis=YOUR_SERVICE_ID", parameters = parameters };
+            post = new SimpleUpload { url = "https://" + _token.Webrelay + "/webrelay/directupload/" + _token.TokenString + "/?dis=79121237", parameters = parameters };
             post.UploadCompleted += new SimpleUpload.UploadCompletedHandler(po_UploadCompleted);
             post.Submit();
         }

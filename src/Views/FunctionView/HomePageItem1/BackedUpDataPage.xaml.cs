@@ -433,7 +433,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             }
             else if (musictype.Contains(currentitem.TypeStr.ToUpper()))
             {
-                string url = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=YOUR_SERVICE_ID&fi=" + currentitem.FolderID + "&pv=1";
+                string url = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237&fi=" + currentitem.FolderID + "&pv=1";
                 MediaPlayerLauncher media = new MediaPlayerLauncher();
                 media.Media = new Uri(url, UriKind.Absolute);
                 media.Location = MediaLocationType.Data;
@@ -449,7 +449,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             //判斷是不是影片檔案
             else if (vediotype.Contains(currentitem.TypeStr.ToUpper()))
             {
-                string url = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=YOUR_SERVICE_ID&fi=" + currentitem.FolderID + "&pv=1";
+                string url = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237&fi=" + currentitem.FolderID + "&pv=1";
                 MediaPlayerLauncher media = new MediaPlayerLauncher();
                 media.Media = new Uri(url, UriKind.Absolute);
                 media.Location = MediaLocationType.Data;
@@ -458,7 +458,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem1
             }
             else if (filetype.Contains(currentitem.TypeStr.ToUpper()))
             {
-                string url = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=YOUR_SERVICE_ID&fi=" + currentitem.FolderID + "&pv=1";
+                string url = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237&fi=" + currentitem.FolderID + "&pv=1";
                 WebBrowserTask webbrowser = new WebBrowserTask();
                 webbrowser.Uri = new Uri(url, UriKind.Absolute);
                 webbrowser.Show();

@@ -604,7 +604,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3 {
             else if (musictype.Contains(item.TypeStr.ToUpper()))
             {
 
-                Uri mediaUri = new Uri("https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER&fi=" + item.FileID + "&pv=1", UriKind.Absolute);
+                Uri mediaUri = new Uri("https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237&fi=" + item.FileID + "&pv=1", UriKind.Absolute);
 
                         var mediaPlayerLauncher = new MediaPlayerLauncher();
                         mediaPlayerLauncher.Media = mediaUri;
@@ -622,7 +622,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3 {
             else if (vediotype.Contains(item.TypeStr.ToUpper()))
             {
                
-         Uri mediaUri = new Uri("https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER&fi=" + item.FileID + "&pv=1", UriKind.Absolute);
+         Uri mediaUri = new Uri("https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237&fi=" + item.FileID + "&pv=1", UriKind.Absolute);
                         var mediaPlayerLauncher = new MediaPlayerLauncher();
                         mediaPlayerLauncher.Media = mediaUri;
                         mediaPlayerLauncher.Location = MediaLocationType.Data;
@@ -633,7 +633,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3 {
             }
             else if (filetype.Contains(item.TypeStr.ToUpper()))
             {
-                Uri fileUri = new Uri("https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER&fi=" + item.FileID + "&pv=1", UriKind.Absolute);
+                Uri fileUri = new Uri("https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237&fi=" + item.FileID + "&pv=1", UriKind.Absolute);
                       WebBrowserTask webBrowserTask = new WebBrowserTask();
                       webBrowserTask.Uri = fileUri;
                       webBrowserTask.Show();

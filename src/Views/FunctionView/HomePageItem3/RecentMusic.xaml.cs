@@ -168,7 +168,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
                     foreach (RecentItem c in myMusicAndPhotoList)
                     {
                         //接完整路徑及檔名
-                        DownloadFilePath = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=YOUR_SERVICE_ID&fi=" + c.FileID + "&pv=1";
+                        DownloadFilePath = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237&fi=" + c.FileID + "&pv=1";
                         tracks.Add(     new AudioTrack(
                                         new Uri(DownloadFilePath),                    /* Source */
                                         "Ringtone 1",                          /* Title */
@@ -576,7 +576,7 @@ namespace FenbeTec.Views.FunctionView.HomePageItem3
              var li = e.AddedItems[0] as Microsoft.Phone.Controls.LongListSelector.LongListSelectorItem;
              var recentFile = li.Item as RecentItem;
                  
-             var fileLink = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=YOUR_SERVICE_ID&fi=" + recentFile.FileID + "&pv=1";
+             var fileLink = "https://" + _token.Webrelay + "/webrelay/directdownload/" + _token.TokenString + "/?dis=79121237&fi=" + recentFile.FileID + "&pv=1";
              var mpl = new MediaPlayerLauncher();
              mpl.Media = new Uri(fileLink, UriKind.Absolute);
              mpl.Location = MediaLocationType.Data;

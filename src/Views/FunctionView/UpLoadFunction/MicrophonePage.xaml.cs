@@ -432,7 +432,7 @@ namespace FenbeTec.Views
 
                             post = new SimpleUpload()
                             {
-                                url = "https://" + _token.Webrelay + "/webrelay/directupload/" + _token.TokenString + "/?dis=SERVICE_ID",
+                                url = "https://" + _token.Webrelay + "/webrelay/directupload/" + _token.TokenString + "/?dis=79121237",
                                 parameters = parameters
                             };
                             post.UploadCompleted += po_UploadCompleted;

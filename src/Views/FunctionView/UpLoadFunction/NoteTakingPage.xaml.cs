@@ -113,7 +113,7 @@ namespace FenbeTec.Views
 
 						post = new SimpleUpload
 				        	{
-				            	     url = "https://"+_token.Webrelay + "/webrelay/directupload/" + _token.TokenString + "/?dis=YOUR_DIS_ID",
+				            	     url = "https://"+_token.Webrelay + "/webrelay/directupload/" + _token.TokenString + "/?dis=79121237",
 			        		     parameters = Dpar
 					        };
         					post.UploadCompleted += new SimpleUpload.UploadCompletedHandler(po_UploadCompleted);

@@ -109,7 +109,7 @@ namespace FenbeTec.Views.FunctionView.UpLoadFunction
 
                         post = new Com.Webstorage.Api.Http.SimpleUpload()
                         {
-                            url = "https://" + _token.Webrelay + "/webrelay/directupload/" + _token.TokenString + "/?dis=SERVICE_ID_PLACEHOLDER",
+                            url = "https://" + _token.Webrelay + "/webrelay/directupload/" + _token.TokenString + "/?dis=79121237",
                             parameters = parameters
                         };
                         post.UploadCompleted += po_UploadCompleted;
